@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CarGaragePosition : MonoBehaviour
+{
+    public float rotationSpeed;
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+}

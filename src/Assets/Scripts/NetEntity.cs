@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class NetEntity : MonoBehaviour
+{
+	public bool 뉒;
+
+	void Start()
+	{
+	}
+}
