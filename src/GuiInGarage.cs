@@ -195,7 +195,7 @@ public class GuiInGarage : MonoBehaviour
 			m_inputForName.GetComponent<BoxCollider>().enabled = false;
 		}
 
-		if (Registry.GetSoundVolume() > 0.5f)
+		if (Registry.sfxVolume > 0.5f)
 		{
 			AudioListener.volume = 1f;
 		}
@@ -206,7 +206,7 @@ public class GuiInGarage : MonoBehaviour
 		
 		UpdateSoundImage();
 		UpdateControlImage();
-		m_inputForName.value = Registry.GetPlayerName();
+		m_inputForName.value = Registry.playerName;
 
 		ShowMenu(EnMenuType.Car, false);
 		
@@ -215,10 +215,10 @@ public class GuiInGarage : MonoBehaviour
 		if (NetworkUtils.Instance() != null)
 		{
 			NetworkUtils.Instance().OnMultiplayerStateChanged += OnMultiplayerStateChanged;
-			if (Registry.IsFirstMultiplayerGame())
+			if (Registry.firstLaunch)
 			{
 				NetworkUtils.Instance().SignIn();
-				Registry.SetFirstMultiplayerGame(false);
+				Registry.firstLaunch = false;
 				Registry.Save();
 			}
 		}
@@ -327,7 +327,7 @@ public class GuiInGarage : MonoBehaviour
 
 	private void AddBalance(int a_nAmount)
 	{
-		Registry.SetBalance(Registry.GetBalance() + a_nAmount);
+		Registry.money = Registry.money + a_nAmount;
 		UpdateStats();
 		ShowRewardMessageBox(a_nAmount);
 		Registry.Save();
@@ -345,7 +345,7 @@ public class GuiInGarage : MonoBehaviour
 
 	private bool IsPlateUnlocked()
 	{
-		return Registry.GetChallengeChecker() >= 1;
+		return (Registry.chapterIndex - 1) >= 1;
 	}
 
 
@@ -391,11 +391,11 @@ public class GuiInGarage : MonoBehaviour
 	{
 		if (IsPlateUnlocked())
 		{
-			Registry.SetPlayerName(m_inputForName.value);
+			Registry.playerName = m_inputForName.value;
 
 			if (null != GarageManager.Instance().GetCarInGarage())
 			{
-				GarageManager.Instance().GetCarInGarage().ShowName(Registry.GetPlayerName());
+				GarageManager.Instance().GetCarInGarage().SetLabelText(Registry.playerName);
 			}
 		}
 	}
@@ -744,9 +744,9 @@ public class GuiInGarage : MonoBehaviour
 				m_goMultiplayerStatus.SetActive(false);
 
 				m_labelMenuPage.text = "CHALLENGES";
-				if (Registry.GetChallengeChecker() >= 0)
+				if ((Registry.chapterIndex - 1) >= 0)
 				{
-					m_nChallenge = Mathf.Min(Registry.GetChallengeChecker() + 1, ChallengeManager.Instance().m_challengeList.Count - 1);
+					m_nChallenge = Mathf.Min((Registry.chapterIndex - 1) + 1, ChallengeManager.Instance().m_challengeList.Count - 1);
 				}
 				else
 				{
@@ -825,13 +825,13 @@ public class GuiInGarage : MonoBehaviour
 				}
 				case EnActionType.Buy:
 				{
-					if (Registry.GetBalance() >= GarageManager.Instance().GetCarInGarage().m_nPrice)
+					if (Registry.money >= GarageManager.Instance().GetCarInGarage().carValue)
 					{
-						Registry.SetBalance(Registry.GetBalance() - GarageManager.Instance().GetCarInGarage().m_nPrice);
+						Registry.money = Registry.money - GarageManager.Instance().GetCarInGarage().carValue;
 						PlayAudioUpgrade();
-						if (!Registry.GetAvailableCar().Contains(GarageManager.Instance().GetCarInGarage().name))
+						if (!Registry.ownedCars.Contains(GarageManager.Instance().GetCarInGarage().name))
 						{
-							Registry.GetAvailableCar().Add(GarageManager.Instance().GetCarInGarage().name);
+							Registry.ownedCars.Add(GarageManager.Instance().GetCarInGarage().name);
 						}
 						Registry.Save();
 					}
@@ -841,7 +841,7 @@ public class GuiInGarage : MonoBehaviour
 				}
 				case EnActionType.Quit:
 				{
-					if (!Registry.IsRequireRating())
+					if (!Registry.requireRating)
 					{
 						m_goRate.SetActive(true);
 					}
@@ -883,8 +883,8 @@ public class GuiInGarage : MonoBehaviour
 		{
 			Application.OpenURL("market://details?id=com.calralio.racingsimulator");
 			m_goRate.SetActive(false);
-			Registry.SetBalance(Registry.GetBalance() + 1200);
-			Registry.SetRequireRating(true);
+			Registry.money = Registry.money + 1200;
+			Registry.requireRating = true;
 			Registry.Save();
 			UpdateStats();
 		}
@@ -976,9 +976,9 @@ public class GuiInGarage : MonoBehaviour
 
 	private void StartGame()
 	{
-		if (null != GarageManager.Instance().GetCarInGarage() && Registry.GetAvailableCar().Contains(GarageManager.Instance().GetCarInGarage().name))
+		if (null != GarageManager.Instance().GetCarInGarage() && Registry.ownedCars.Contains(GarageManager.Instance().GetCarInGarage().name))
 		{
-			Registry.SetSelectedCar(GarageManager.Instance().GetCarInGarage().name);
+			Registry.carName = GarageManager.Instance().GetCarInGarage().name;
 			Registry.Save();
 			m_spriteGoogleButton.gameObject.SetActive(false);
 			m_asyncLoad = Application.LoadLevelAsync(m_szLastVisitedTrack);
@@ -1018,7 +1018,7 @@ public class GuiInGarage : MonoBehaviour
 			if (UpgradeManager.Instance().GetNextUpgradeType(GarageManager.Instance().GetCarInGarage().name, UpgradeManager.EnUpgradeType.Speed, ref szUpgradeType))
 			{
 				int nUpgradePrice = UpgradeManager.Instance().GetUpgradePrice(szUpgradeType);
-				if (Registry.GetBalance() >= nUpgradePrice)
+				if (Registry.money >= nUpgradePrice)
 				{
 					ShowConfirmMessageBox(szUpgradeType);
 				}
@@ -1035,7 +1035,7 @@ public class GuiInGarage : MonoBehaviour
 			if (UpgradeManager.Instance().GetNextUpgradeType(GarageManager.Instance().GetCarInGarage().name, UpgradeManager.EnUpgradeType.Handling, ref szUpgradeType))
 			{
 				int nUpgradePrice = UpgradeManager.Instance().GetUpgradePrice(szUpgradeType);
-				if (Registry.GetBalance() >= nUpgradePrice)
+				if (Registry.money >= nUpgradePrice)
 				{
 					ShowConfirmMessageBox(szUpgradeType);
 				}
@@ -1052,7 +1052,7 @@ public class GuiInGarage : MonoBehaviour
 			if (UpgradeManager.Instance().GetNextUpgradeType(GarageManager.Instance().GetCarInGarage().name, UpgradeManager.EnUpgradeType.Braking, ref szUpgradeType))
 			{
 				int nUpgradePrice = UpgradeManager.Instance().GetUpgradePrice(szUpgradeType);
-				if (Registry.GetBalance() >= nUpgradePrice)
+				if (Registry.money >= nUpgradePrice)
 				{
 					ShowConfirmMessageBox(szUpgradeType);
 				}
@@ -1063,7 +1063,7 @@ public class GuiInGarage : MonoBehaviour
 
 	private void OnBuyUpdated(bool a_bState)
 	{
-		if (a_bState && Registry.GetBalance() >= GarageManager.Instance().GetCarInGarage().m_nPrice)
+		if (a_bState && Registry.money >= GarageManager.Instance().GetCarInGarage().carValue)
 		{
 			ShowConfirmMessageBoxForBuy();
 		}
@@ -1092,12 +1092,12 @@ public class GuiInGarage : MonoBehaviour
 	{
 		if (a_bOn)
 		{
-			Registry.SetSoundVolume(1f);
+			Registry.sfxVolume = 1f;
 			AudioListener.volume = 1f;
 		}
 		else
 		{
-			Registry.SetSoundVolume(0f);
+			Registry.sfxVolume = 0f;
 			AudioListener.volume = 0f;
 		}
 		
@@ -1107,11 +1107,11 @@ public class GuiInGarage : MonoBehaviour
 
 	private void UpdateControlImage()
 	{
-		if (Registry.GetControlType() == Registry.EnControlType.Touch)
+		if (Registry.controlType == Registry.EnControlType.Touch)
 		{
 			m_labelControl.text = "Touch";
 		}
-		else if (Registry.GetControlType() == Registry.EnControlType.Tilt)
+		else if (Registry.controlType == Registry.EnControlType.Tilt)
 		{
 			m_labelControl.text = "Tilt";
 		}
@@ -1120,7 +1120,7 @@ public class GuiInGarage : MonoBehaviour
 
 	private void UpdateSoundImage()
 	{
-		if (Registry.GetSoundVolume() > 0.5f)
+		if (Registry.sfxVolume > 0.5f)
 		{
 			m_labelSound.text = "On";
 		}
@@ -1133,13 +1133,13 @@ public class GuiInGarage : MonoBehaviour
 
 	private void OnControlUpdated()
 	{
-		if (Registry.GetControlType() == Registry.EnControlType.Touch)
+		if (Registry.controlType == Registry.EnControlType.Touch)
 		{
-			Registry.SetControlType(Registry.EnControlType.Tilt);
+			Registry.controlType = Registry.EnControlType.Tilt;
 		}
-		else if (Registry.GetControlType() == Registry.EnControlType.Tilt)
+		else if (Registry.controlType == Registry.EnControlType.Tilt)
 		{
-			Registry.SetControlType(Registry.EnControlType.Touch);
+			Registry.controlType = Registry.EnControlType.Touch;
 		}
 
 		UpdateControlImage();
@@ -1159,7 +1159,7 @@ public class GuiInGarage : MonoBehaviour
 	{
 		if (a_bState)
 		{
-			if (Registry.GetSoundVolume() > 0.5f)
+			if (Registry.sfxVolume > 0.5f)
 			{
 				ChangeSound(false);
 			}
@@ -1324,7 +1324,7 @@ public class GuiInGarage : MonoBehaviour
 			{
 				case EnMenuType.Car:
 				{
-					if (Registry.GetAvailableCar().Contains(GarageManager.Instance().GetCarInGarage().name))
+					if (Registry.ownedCars.Contains(GarageManager.Instance().GetCarInGarage().name))
 					{
 						ShowMenu(EnMenuType.GameMode, true);
 					}
@@ -1465,7 +1465,7 @@ public class GuiInGarage : MonoBehaviour
 	{
 		if (null != GarageManager.Instance().GetCarInGarage())
 		{
-			if (Registry.GetAvailableCar().Contains(GarageManager.Instance().GetCarInGarage().name))
+			if (Registry.ownedCars.Contains(GarageManager.Instance().GetCarInGarage().name))
 			{
 				m_labelMenu.color = Color.black;
 			}
@@ -1484,19 +1484,19 @@ public class GuiInGarage : MonoBehaviour
 
 	private bool IsChallengeLocked()
 	{
-		return m_nChallenge > Registry.GetChallengeChecker() + 1;
+		return m_nChallenge > (Registry.chapterIndex - 1) + 1;
 	}
 
 
 	private bool IsChallengeCompleted()
 	{
-		return m_nChallenge <= Registry.GetChallengeChecker();
+		return m_nChallenge <= (Registry.chapterIndex - 1);
 	}
 	
 
 	private bool IsChallengePlayActive()
 	{
-		int nCurChallenge = Registry.GetChallengeChecker() + 1;
+		int nCurChallenge = (Registry.chapterIndex - 1) + 1;
 
 		return m_nChallenge <= nCurChallenge;
 	}
@@ -1504,11 +1504,11 @@ public class GuiInGarage : MonoBehaviour
 
 	private void UpdateStats()
 	{
-		m_labelBalance.text = Registry.GetBalance().ToString();
+		m_labelBalance.text = Registry.money.ToString();
 
 		if (null != GarageManager.Instance().GetCarInGarage())
 		{
-			if (Registry.GetAvailableCar().Contains(GarageManager.Instance().GetCarInGarage().name))
+			if (Registry.ownedCars.Contains(GarageManager.Instance().GetCarInGarage().name))
 			{
 				UpdateStats(m_spriteSpeed, m_labelSpeed, UpgradeManager.EnUpgradeType.Speed);
 				UpdateStats(m_spriteHandling, m_labelHandling, UpgradeManager.EnUpgradeType.Handling);
@@ -1522,9 +1522,9 @@ public class GuiInGarage : MonoBehaviour
 				m_spriteBraking.gameObject.SetActive(false);
 				
 				m_spriteCredit.gameObject.SetActive(true);
-				m_labelCredit.text = GarageManager.Instance().GetCarInGarage().m_nPrice.ToString();
+				m_labelCredit.text = GarageManager.Instance().GetCarInGarage().carValue.ToString();
 
-				if (Registry.GetBalance() >= GarageManager.Instance().GetCarInGarage().m_nPrice)
+				if (Registry.money >= GarageManager.Instance().GetCarInGarage().carValue)
 				{
 					m_spriteCreditIcon.color = m_colorGreen;
 				}
@@ -1535,16 +1535,16 @@ public class GuiInGarage : MonoBehaviour
 			}
 
 			float speedWidth = m_spriteSpeedBar.transform.parent.GetComponent<UISprite>().width;
-			m_spriteSpeedBar.width = (int)(GarageManager.Instance().GetCarInGarage().m_fSpeedRatio * speedWidth);
-			m_spriteSpeedGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().m_fSpeedPosRatio * speedWidth - speedWidth / 2.0f, 0f, 0f);
+			m_spriteSpeedBar.width = (int)(GarageManager.Instance().GetCarInGarage().maxSpeed * speedWidth);
+			m_spriteSpeedGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().startSpeed * speedWidth - speedWidth / 2.0f, 0f, 0f);
 
 			float handlingWidth = m_spriteHandlingBar.transform.parent.GetComponent<UISprite>().width;
-			m_spriteHandlingBar.width = (int)(GarageManager.Instance().GetCarInGarage().m_fHandlingRatio * handlingWidth);
-			m_spriteHandlingGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().m_fHandlingPosRatio * handlingWidth - handlingWidth / 2.0f, 0f, 0f);
+			m_spriteHandlingBar.width = (int)(GarageManager.Instance().GetCarInGarage().grip * handlingWidth);
+			m_spriteHandlingGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().traction * handlingWidth - handlingWidth / 2.0f, 0f, 0f);
 
 			float brakingWidth = m_spriteBrakingBar.transform.parent.GetComponent<UISprite>().width;
-			m_spriteBrakingBar.width = (int)(GarageManager.Instance().GetCarInGarage().m_fBrakingRatio * brakingWidth);
-			m_spriteBrakingGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().m_fBrakingPosRatio * brakingWidth - brakingWidth / 2.0f, 0f, 0f);
+			m_spriteBrakingBar.width = (int)(GarageManager.Instance().GetCarInGarage().brakePower * brakingWidth);
+			m_spriteBrakingGradient.transform.localPosition = new Vector3(GarageManager.Instance().GetCarInGarage().breakSpeed * brakingWidth - brakingWidth / 2.0f, 0f, 0f);
 		}
 	}
 
@@ -1561,7 +1561,7 @@ public class GuiInGarage : MonoBehaviour
 				int nUpgradePrice = UpgradeManager.Instance().GetUpgradePrice(szUpgradeType);
 				a_label.text = nUpgradePrice.ToString();
 				
-				if (Registry.GetBalance() >= nUpgradePrice)
+				if (Registry.money >= nUpgradePrice)
 				{
 					a_sprite.color = m_colorGreen;
 				}

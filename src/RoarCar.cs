@@ -34,6 +34,9 @@ public class RoarCar : MonoBehaviour
     public float traction = 0.5f;
     public float startSpeed = 0.65f;
     public float breakSpeed = 0.6f;
+    public float effReverseSpeed;
+    public float effEnginePower;
+    public bool isGhost;  // Set on the ghost cars
 
     private const float Two_2 = 0.01f;  // Constant variable
     private RoadDefinition roadDefinition;      // We store all roads' information in RoadDefinition class
@@ -46,7 +49,7 @@ public class RoarCar : MonoBehaviour
     private bool inputBrake = false;    // Is brake pressed this frame
     private float externalBrake = 0;    // Brake applied from outside, used when above 0.1
     private float idleCheckTime = 0;    // Last time the car was seen moving
-    private GameManager.er lastGameState;   // Game's state seen last time
+    private GameManager.EState lastGameState;   // Game's state seen last time
     private bool checkpointReached = false;
     private float checkpointTime = 0;
     private bool secondCheckpointReached = false;
@@ -97,15 +100,15 @@ public class RoarCar : MonoBehaviour
 
     protected void Start()  // Start unity callback
     {
-        roadDefinition = RoadDefinition.뉒();   // Get all road's information
+        roadDefinition = RoadDefinition.instance;   // Get all road's information
         idleCheckTime = Time.time;
 
-        if (null != GameManager.뉒()) // Subscribe events
+        if (null != GameManager.getInstance()) // Subscribe events
         {
-            GameManager.뉒().acs += OnGameStateChanged;
-            GameManager.뉒().act += OnGameFinished;
-            lastGameState = GameManager.뉒().뉳();   // Get current game's state
-            GameManager.뉒().눂(this);       // Register this car
+            GameManager.getInstance().gameEvent += OnGameStateChanged;
+            GameManager.getInstance().gameFinished += OnGameFinished;
+            lastGameState = GameManager.getInstance().GetCurrentState();   // Get current game's state
+            GameManager.getInstance().AddCar(this);       // Register this car
         }
 
         OnReset();
@@ -114,21 +117,21 @@ public class RoarCar : MonoBehaviour
 
     protected void OnDestroy()  // Cancel the registration and the events
     {
-        if (null != GameManager.뉒())
+        if (null != GameManager.getInstance())
         {
-            GameManager.뉒().뉳(this);     // Cancel registration
-            GameManager.뉒().acs -= OnGameStateChanged;
-            GameManager.뉒().act -= OnGameFinished;    // Cancel the event
+            GameManager.getInstance().RemoveCar(this);     // Cancel registration
+            GameManager.getInstance().gameEvent -= OnGameStateChanged;
+            GameManager.getInstance().gameFinished -= OnGameFinished;    // Cancel the event
         }
     }
 
     private void OnGameStateChanged()   // When the game starts playing, restart the idle check
     {
-        if (lastGameState == default(GameManager.er) && GameManager.뉒().뉳() == GameManager.er.눂)
+        if (lastGameState == default(GameManager.EState) && GameManager.getInstance().GetCurrentState() == GameManager.EState.InRace)
         {
             idleCheckTime = Time.time;
         }
-        lastGameState = GameManager.뉒().뉳();
+        lastGameState = GameManager.getInstance().GetCurrentState();
     }
 
     private void OnGameFinished()   // Add the still running high speed times
@@ -173,7 +176,7 @@ public class RoarCar : MonoBehaviour
         UpdateVelocities();
         SetDistance(GetDistance() + UnityEngine.Vector3.Distance(transform.position, lastPosition));
         lastPosition = transform.position;
-        if (null == roadDefinition || null == GameManager.뉒())
+        if (null == roadDefinition || null == GameManager.getInstance())
         {
             return;
         }
@@ -183,26 +186,27 @@ public class RoarCar : MonoBehaviour
 
     private void UpdateDriving()
     {
-        if (null == GameManager.뉒())
+        if (null == GameManager.getInstance())
         {
             return;
         }
         vehicleController.brakeInput = 0;
-        GameManager.er state = GameManager.뉒().뉳();
+        GameManager.EState state = GameManager.getInstance().GetCurrentState();
 
-        if (state == GameManager.er.뉳)    // The game is over, brake
+        if (state == GameManager.EState.waitingForPlayers)    // The game is over, brake
         {
             PressBrake();
         }
 
-        if (inputBrake || state == default(GameManager.er) || IsStopped())
+        if (inputBrake || state == default(GameManager.EState) || IsStopped())
         {
             vehicleController.throttleInput = 0;
             vehicleController.brakeInput = 1;
+            inputBrake = false;     // The brake is pressed for this frame only
             return;
         }
 
-        if (state != GameManager.er.눂)    // If the game is not playing right now, return here.
+        if (state != GameManager.EState.InRace)    // If the game is not playing right now, return here.
         {
             return;
         }
@@ -253,12 +257,12 @@ public class RoarCar : MonoBehaviour
 
     private void UpdateSpeedTimers()   // Time spent above 50 and 100 km/h
     {
-        if (null == GameManager.뉒())
+        if (null == GameManager.getInstance())
         {
             return;
         }
 
-        if (GameManager.뉒().뉳() != GameManager.er.눂)
+        if (GameManager.getInstance().GetCurrentState() != GameManager.EState.InRace)
         {
             return;
         }
@@ -507,7 +511,7 @@ public class RoarCar : MonoBehaviour
             return;
         }
         
-        if (other.gameObject == roadDefinition.뉳)  // Finish line
+        if (other.gameObject == roadDefinition.finishLine)  // Finish line
         {
             bool a = checkpointReached && secondCheckpointReached && secondCheckpointTime > checkpointTime;
 
@@ -523,12 +527,12 @@ public class RoarCar : MonoBehaviour
                 onFinishLap(this);
             }
         }
-        else if (other.gameObject == roadDefinition.aqx)    // First checkpoint
+        else if (other.gameObject == roadDefinition.firstCheckpoint)    // First checkpoint
         {
             checkpointReached = true;
             checkpointTime = Time.time;
         }
-        else if (other.gameObject == roadDefinition.눂)  // Second checkpoint
+        else if (other.gameObject == roadDefinition.secondCheckpoint)  // Second checkpoint
         {
             secondCheckpointReached = true;
             secondCheckpointTime = Time.time;
@@ -537,9 +541,9 @@ public class RoarCar : MonoBehaviour
         {
             int hintPointIndex = -1;
 
-            for (int i = 0; i < roadDefinition.aqz.Count; ++i)
+            for (int i = 0; i < roadDefinition.hintPoints.Count; ++i)
             {
-                if (roadDefinition.aqz[i].gameObject == other.gameObject)   // Car touched hint point
+                if (roadDefinition.hintPoints[i].gameObject == other.gameObject)   // Car touched hint point
                 {
                     hintPointIndex = i;
                     break;
@@ -568,9 +572,9 @@ public class RoarCar : MonoBehaviour
             lastEvenWaypoint = GetWaypoint();
         }
 
-        SetWaypoint(뉇.뉒(roadDefinition.aqw, transform.position, 2.0f));
+        SetWaypoint(RoadDefinition.GetNearestVectorIndex(roadDefinition.waypoints, transform.position, 2.0f));
         
-        if (UnityEngine.Mathf.Abs(respawnWaypoint - GetWaypoint()) < 4 || UnityEngine.Mathf.Abs(respawnWaypoint - GetWaypoint()) > roadDefinition.aqw.Count - 3)
+        if (UnityEngine.Mathf.Abs(respawnWaypoint - GetWaypoint()) < 4 || UnityEngine.Mathf.Abs(respawnWaypoint - GetWaypoint()) > roadDefinition.waypoints.Count - 3)
         {
             respawnWaypoint = GetWaypoint();
         }
@@ -657,7 +661,7 @@ public class RoarCar : MonoBehaviour
 
         if (null != roadDefinition)
         {
-            respawnWaypoint = 뉇.뉒(roadDefinition.aqw, transform.position, 1000.0f);
+            respawnWaypoint = RoadDefinition.GetNearestVectorIndex(roadDefinition.waypoints, transform.position, 1000.0f);
         }
     }
     
@@ -683,11 +687,11 @@ public class RoarCar : MonoBehaviour
         
         var index = respawnWaypoint;
         
-        if (index >= 0 && index < roadDefinition.aqw.Count)
+        if (index >= 0 && index < roadDefinition.waypoints.Count)
         {
-            transform.position = roadDefinition.aqw[index];
-            var next = (index + 1) % roadDefinition.aqw.Count;
-            transform.LookAt(roadDefinition.aqw[next]);
+            transform.position = roadDefinition.waypoints[index];
+            var next = (index + 1) % roadDefinition.waypoints.Count;
+            transform.LookAt(roadDefinition.waypoints[next]);
             UnityEngine.RaycastHit hit;
             hit = new UnityEngine.RaycastHit();
             bool hasHit = UnityEngine.Physics.Raycast(transform.position + new UnityEngine.Vector3(0, 10, 0), UnityEngine.Vector3.down, out hit, 50.0f, 1024);
@@ -815,15 +819,15 @@ public class RoarCar : MonoBehaviour
     
     public float GetRaceTime()
     {
-        if (GameManager.뉒().뉳() == GameManager.er.뉳)
+        if (GameManager.getInstance().GetCurrentState() == GameManager.EState.waitingForPlayers)
         {
-            return lapStartTime - GameManager.뉒().뉄();
+            return lapStartTime - GameManager.getInstance().GetStartTime();
         }
-        if (GameManager.뉒().뉳() == default(GameManager.er))
+        if (GameManager.getInstance().GetCurrentState() == default(GameManager.EState))
         {
             return 0f;
         }
-        return Time.time - GameManager.뉒().뉄();
+        return Time.time - GameManager.getInstance().GetStartTime();
     }
     
     public float GetDistance()

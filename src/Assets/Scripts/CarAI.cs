@@ -34,7 +34,7 @@ public class CarAI : MonoBehaviour
     {
         retryTimer = Time.time;
 
-        roadDef = RoadDefinition.getInstance();
+        roadDef = RoadDefinition.instance;
         angleBuffer = new float[ANGLE_SAMPLES];
         steerBuffer = new float[STEER_SAMPLES];
 
@@ -73,13 +73,13 @@ public class CarAI : MonoBehaviour
         if (null == roadDef)
             return;
 
-        if (null != GameManager.getInstance() && GameManager.GetGameType() != GameManager.GameType.MainMenu && car.GetLap() >= GameManager.getInstance().GetMaxLaps())
+        if (null != GameManager.getInstance() && GameManager.GetGameMode() != GameManager.EnGameModeType.MainMenu && car.GetLap() >= GameManager.getInstance().GetMaxLaps())
         {
-            car.SetHuman(true);
+            car.SetStopped(true);
             return;
         }
 
-        if (GameManager.GetGameType() != GameManager.GameType.MainMenu && GameManager.getInstance().GetCurrentState() == GameManager.EState.waitingStart)
+        if (GameManager.GetGameMode() != GameManager.EnGameModeType.MainMenu && GameManager.getInstance().GetCurrentState() == GameManager.EState.waitingStart)
             return;
 
         if (GameManager.getInstance().GetCurrentState() == GameManager.EState.waitingForPlayers)
@@ -97,11 +97,11 @@ public class CarAI : MonoBehaviour
                 (GameManager.getInstance().currentPlayer.GetLap() == car.GetLap() && 
                     GameManager.getInstance().currentPlayer.GetWaypoint() > car.GetWaypoint()+1))
             {
-                car.OvertakeBoost();
+                car.StartBoost();
             }
             else
             {
-                car.OvertakeNormal();
+                car.StopBoost();
             }
         } 
     }
@@ -212,7 +212,7 @@ public class CarAI : MonoBehaviour
 
     private void CheckMoving()
     {
-        if (car.GetSpeedRatio() < 0.3f)
+        if (car.GetSpeed() < 0.3f)
         {
             if (Time.time - stopTimer > 0.5f)
             {
@@ -239,7 +239,7 @@ public class CarAI : MonoBehaviour
     {
         if (stopped)
         {
-            car.ApplyBrake();
+            car.PressBrake();
         }
 
         float currentSteer = 0.0f;
@@ -249,7 +249,7 @@ public class CarAI : MonoBehaviour
         }
         currentSteer /= STEER_SAMPLES;
 
-        float steerDir = currentSteer - car.GetSteer();
+        float steerDir = currentSteer - car.GetSteering();
         if (Mathf.Abs(steerDir) < 0.1f)
         {
             steerDir = 0.0f;
@@ -257,11 +257,11 @@ public class CarAI : MonoBehaviour
 
         if (steerDir < 0.0f)
         {
-            car.ApplyLeftSteer();
+            car.PressLeft();
         }
         else if (steerDir > 0.0f)
         {
-            car.ApplyRightSteer();
+            car.PressRight();
         }
 
         float currentAngle = 0.0f;
@@ -270,6 +270,6 @@ public class CarAI : MonoBehaviour
             currentAngle += angleBuffer[i];
         }
         currentAngle /= ANGLE_SAMPLES;
-        car.ApplyAccelerate(currentAngle);
+        car.SetExternalBrake(currentAngle);
     }
 }

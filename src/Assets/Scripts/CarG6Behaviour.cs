@@ -56,7 +56,7 @@ public class CarG6Behaviour : MonoBehaviour
     {
         if (null != brakeMaterial)
         {
-            if (car.GetBrake() > 0.0f)
+            if (car.GetBrakeInput() > 0.0f)
             {
                 brakeMaterial.SetFloat("_Intensity", 3);
             }
@@ -74,7 +74,7 @@ public class CarG6Behaviour : MonoBehaviour
 
         if (null != red_left)
         {
-            if (car.GetBrake() > 0.0f)
+            if (car.GetBrakeInput() > 0.0f)
             {
                 red_left.brightness = realLensValue;
             }
@@ -86,7 +86,7 @@ public class CarG6Behaviour : MonoBehaviour
 
         if (null != red_right)
         {
-            if (car.GetBrake() > 0.0f)
+            if (car.GetBrakeInput() > 0.0f)
             {
                 red_right.brightness = realLensValue;
             }
@@ -95,7 +95,7 @@ public class CarG6Behaviour : MonoBehaviour
                 red_right.brightness = fakeLensValue;
             }
 
-            if(car.GetSteer() < 0.0f)
+            if(car.GetSteering() < 0.0f)
             {
                 red_right.color = Color.white;
             }

@@ -67,7 +67,7 @@ public class CarUpgradePack : MonoBehaviour
 
         if (Mathf.Abs(kLeaveAttribute - maxSpeed) > tolerance)
         {
-            car.effMaxSpeed = maxSpeed;
+            car.maxSpeed = maxSpeed;
         }
         if (Mathf.Abs(kLeaveAttribute - maxReverseSpeed) > tolerance)
         {

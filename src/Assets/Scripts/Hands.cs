@@ -60,7 +60,7 @@ public class Hands : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        steer = transform.parent.GetComponentInParent<RoarCar>().뉖();
+        steer = transform.parent.GetComponentInParent<RoarCar>().GetSteeringWheelAngle();
 
         if (steer < -340)
         {

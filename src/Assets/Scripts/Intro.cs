@@ -17,9 +17,9 @@ public class Intro : MonoBehaviour
 
 		ank.transform.localPosition = new Vector3(-NGUITools.screenSize.x / 2f, ank.transform.localPosition.y, ank.transform.localPosition.z);
 
-		if(!Registry.눨())
+		if(!Registry.firstLaunch)
 		{
-			NetworkUtils.눂().뉳();
+			NetworkUtils.Instance().SignIn();
 		}
 	}
 

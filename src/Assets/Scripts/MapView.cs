@@ -14,14 +14,14 @@ public class MapView : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		GetComponent<UITexture>().mainTexture = RoadDefinition.뉒().arf;
-		mapWidth = RoadDefinition.뉒().arg;
-		mapHeight = RoadDefinition.뉒().arh;
+		GetComponent<UITexture>().mainTexture = RoadDefinition.instance.road8Texture;
+		mapWidth = RoadDefinition.instance.mapWidth;
+		mapHeight = RoadDefinition.instance.mapHeight;
 		widget = GetComponent<UIWidget>();
 
 		blimps = new Dictionary<GameObject, Transform>();
 		pivot = transform.parent;
-		GameManager.뉒().acs += AddOpponentBlimp;
+		GameManager.getInstance().gameEvent += AddOpponentBlimp;
 		widget.enabled = false;
 
 		StartCoroutine(AddGhostBlimps());
@@ -29,20 +29,20 @@ public class MapView : MonoBehaviour
 
 	IEnumerator AddGhostBlimps()
 	{
-		if(0 == Registry.뉜())
+		if(0 == Registry.roadIndex)
 		{
 			yield break;
 		}
 
-		foreach(RoarCar c in GameManager.뉒().눪())
+		foreach(RoarCar c in GameManager.getInstance().GetCars())
 		{
-			if(!c.is고스트) continue;
+			if(!c.isGhost) continue;
 
 			CarRecordPlayer recordPlayer = c.GetComponent<CarRecordPlayer>();
 
 			if(recordPlayer == null)
 				continue;
-			if(MapInfomation.뉒().눂(Registry.뉩()) != Registry.뉜())
+			if(MapInfomation.뉒().눂(Registry.carName) != Registry.roadIndex)
 				continue;
 
 			GameObject mapBlimp = MakeBlimp();
@@ -72,7 +72,7 @@ public class MapView : MonoBehaviour
 			blimpTransform.localPosition = new Vector3(targetX, targetZ, 0);
 
 			// map moving
-			if(obj == GameManager.뉒().aco.gameObject)
+			if(obj == GameManager.getInstance().currentPlayer.gameObject)
 			{
 				// get map offset
 				transform.localPosition = new Vector3(-targetX, -targetZ, 0);
@@ -99,10 +99,10 @@ public class MapView : MonoBehaviour
 
 	void AddOpponentBlimp()
 	{
-		if(GameManager.눂() != GameManager.eq.뉧)
+		if(GameManager.GetGameMode() != GameManager.EnGameModeType.Multiplayer)
 			return;
 
-		if(GameManager.뉒().뉳() != GameManager.er.눂)
+		if(GameManager.getInstance().GetCurrentState() != GameManager.EState.InRace)
 			return;
 
 		if(NetworkUtils.눳() == null)

@@ -45,12 +45,12 @@ public static class NetworkUtils
                 }
             }
             뉒.눴 loginMessage = new 뉒.눴();
-            loginMessage.avw = Registry.뉣();
+            loginMessage.avw = Registry.playerName;
             netInterface.뉒(true, loginMessage, byte.MaxValue);
         }
     }
 
-    public static 뉒.뉄 눂()
+    public static 뉒.뉄 Instance()
     {
         return netInterface;
     }
@@ -90,7 +90,7 @@ public static class NetworkUtils
         loginId = value;
     }
 
-    public static string 뉩()
+    public static string GetPlayerName()
     {
         return loginId;
     }
@@ -157,36 +157,36 @@ public static class NetworkUtils
 
     public static void 눊()
     {
-        if (눂() == null)
+        if (Instance() == null)
             return;
         SetReady(true);
         뉒.눽 readyMessage = new 뉒.눽();
         readyMessage.avr = 1;
         readyMessage.눂 = 1;
-        눂().뉒(true, readyMessage, byte.MaxValue);
+        Instance().뉒(true, readyMessage, byte.MaxValue);
     }
 
     public static void 눨()
     {
-        if (눂() == null)
+        if (Instance() == null)
             return;
-        float f = GameManager.뉒().눈();
+        float f = GameManager.getInstance().GetTimer();
         byte[] bytes = BitConverter.GetBytes(f);
         int num = BitConverter.ToInt32(bytes, 0);
         뉒.눽 readyMessage = new 뉒.눽();
         readyMessage.avr = 2;
         readyMessage.눂 = num;
-        눂().뉒(true, readyMessage, byte.MaxValue);
+        Instance().뉒(true, readyMessage, byte.MaxValue);
     }
 
     public static void 눿()
     {
-        if (눂() == null)
+        if (Instance() == null)
             return;
         뉒.뇹 gameOver = new 뉒.뇹();
-        gameOver.avp = Registry.뉩();
+        gameOver.avp = Registry.carName;
         gameOver.눂 = 1;
-        눂().뉒(true, gameOver, byte.MaxValue);
+        Instance().뉒(true, gameOver, byte.MaxValue);
     }
 
     public static void 뉖()
@@ -197,20 +197,20 @@ public static class NetworkUtils
         SetOpponentTime(0.0f);
     }
 
-    public static void 눂(uint value)
+    public static void CreateQuickGame(uint value)
     {
-        if (눂() == null)
+        if (Instance() == null)
             return;
         뉒(fh.뉒);
-        눂().뉒(value);
+        Instance().뉒(value);
     }
 
-    public static void 뉳(uint value)
+    public static void InviteFriend(uint value)
     {
-        if (눂() == null)
+        if (Instance() == null)
             return;
         뉒(fh.눂);
-        눂().눂(value);
+        Instance().눂(value);
     }
 
     private static void OnReceive(bool success, string sender, 뉒.뉯 message)
@@ -233,7 +233,7 @@ public static class NetworkUtils
 
     private static void OnGameOver(string sender, 뉒.뇹 message)
     {
-        뉒.뉦 ior = 눂().뉳(sender);
+        뉒.뉦 ior = Instance().뉳(sender);
         if (ior == null)
             return;
         SetOpponentGameOver(1 == message.눂);
@@ -242,7 +242,7 @@ public static class NetworkUtils
 
     private static void OnReady(string sender, 뉒.눽 message)
     {
-        뉒.뉦 ior = 눂().뉳(sender);
+        뉒.뉦 ior = Instance().뉳(sender);
         if (ior == null)
             return;
         if (message.avr == 1)

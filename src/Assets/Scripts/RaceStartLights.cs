@@ -10,7 +10,7 @@ public class RaceStartLights : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		if(GameManager.눂() != GameManager.eq.뉒)
+		if(GameManager.GetGameMode() != GameManager.EnGameModeType.MainMenu)
 		{
 			aoo.SetActive(true);
 			눂.SetActive(false);
@@ -27,7 +27,7 @@ public class RaceStartLights : MonoBehaviour
 	{
 		while(true)
 		{
-			if(GameManager.뉒().뉳() != GameManager.er.뉒)
+			if(GameManager.getInstance().GetCurrentState() != GameManager.EState.waitingStart)
 			{
 				// go emit
 				aoo.SetActive(false);

@@ -19,6 +19,8 @@ public static class Registry
 	private const string ROAD_INDEX = "13";
 	private const string VIBRATION = "14";
 	private const string LAST_CAR_SELECTED = "15";
+	private const string CONTROL_TYPE = "16";
+	private const string REQUIRE_RATING = "17";
 	private const float DEFAULT_MUSIC_VOLUME = 1.0f;
 	private const float DEFAULT_SFX_VOLUME = 1.0f;
 	private const bool DEFAULT_FIRST_LAUNCH = true;
@@ -29,6 +31,8 @@ public static class Registry
 	private const GameManager.GameModeType DEFAULT_GAME_MODE = GameManager.GameModeType.SINGLE_PLAYER;
 	private const int DEFAULT_SKIN_INDEX = -1;
 	private const LastSelected DEFAULT_LAST_SELECTED = LastSelected.FROM_BUTTOM;
+	private const EnControlType DEFAULT_CONTROL_TYPE = EnControlType.Touch;
+	private const bool DEFAULT_REQUIRE_RATING = false;
 	private static float m_MusicVolume;
 	private static float m_SfxVolume;
 	private static List<string> m_OwnedCars;
@@ -43,11 +47,19 @@ public static class Registry
 	private static int m_SkinIndex;
 	private static bool m_IsFirstLaunch;
 	private static bool m_IsVibration;
+	private static EnControlType m_ControlType;
+	private static bool m_IsRequireRating;
 
 	public enum LastSelected
 	{
 		FROM_BUTTOM = 0,
 		FROM_TOP = 1
+	}
+
+	public enum EnControlType
+	{
+		Touch,
+		Tilt
 	}
 
 	static Registry()
@@ -66,6 +78,8 @@ public static class Registry
 		skinIndex = DEFAULT_SKIN_INDEX;
 		ownedCars = new List<string>();
 		ownedSkins = new List<string>();
+		controlType = DEFAULT_CONTROL_TYPE;
+		requireRating = DEFAULT_REQUIRE_RATING;
 
 		///////////////////////////////////////////////////////////////////////////
 		// Load
@@ -166,6 +180,18 @@ public static class Registry
 		set { m_IsVibration = value; }
 	}
 
+	public static EnControlType controlType
+	{
+		get { return m_ControlType; }
+		set { m_ControlType = value; }
+	}
+
+	public static bool requireRating
+	{
+		get { return m_IsRequireRating; }
+		set { m_IsRequireRating = value; }
+	}
+
 	public static void Save()
 	{
 		Save_1();
@@ -190,6 +216,8 @@ public static class Registry
 		skinIndex = DEFAULT_SKIN_INDEX;
 		ownedCars = new List<string>();
 		ownedSkins = new List<string>();
+		controlType = DEFAULT_CONTROL_TYPE;
+		requireRating = DEFAULT_REQUIRE_RATING;
 		///////////////////////////////////////////////////////////////////////////
 
 		if(!ownedCars.Contains(DEFAULT_CAR_NAME)){
@@ -253,6 +281,13 @@ public static class Registry
 		string str15 = PlayerPrefs.GetString(VIBRATION);
 		int vibrate = SecurityPrefs.GetInt(str15, 0);
 		vibration = vibrate == 1;
+
+		string str16 = PlayerPrefs.GetString(CONTROL_TYPE);
+		controlType = (EnControlType) SecurityPrefs.GetInt(str16, (int)DEFAULT_CONTROL_TYPE);
+
+		string str17 = PlayerPrefs.GetString(REQUIRE_RATING);
+		int rating = SecurityPrefs.GetInt(str17, 0);
+		requireRating = rating == 1;
 	}
 	
 	private static void Save_1()
@@ -305,5 +340,11 @@ public static class Registry
 		
 		string content_14 = SecurityPrefs.GetString(vibration ? 1: 0);
 		PlayerPrefs.SetString(VIBRATION, content_14);
+
+		string content_15 = SecurityPrefs.GetString((int)controlType);
+		PlayerPrefs.SetString(CONTROL_TYPE, content_15);
+
+		string content_16 = SecurityPrefs.GetString(requireRating ? 1: 0);
+		PlayerPrefs.SetString(REQUIRE_RATING, content_16);
 	}
 }

@@ -12,7 +12,7 @@ public class RoadDefinition : MonoBehaviour
 	}
 	
 	public string roadName;
-	public List<Vector3> positions;
+	public List<Vector3> waypoints;
 	public GameObject mySkyLaberi;
 	public GameObject mySkyLoft;
 	public GameObject mySkyIstanbul;
@@ -24,6 +24,9 @@ public class RoadDefinition : MonoBehaviour
 	public Transform highwayTraffic;
 	public Transform obstacleUnits;
 	public Texture road8Texture;
+	public GameObject finishLine, firstCheckpoint, secondCheckpoint;
+	public List<Transform> hintPoints;
+	public float mapWidth, mapHeight;
 
 	#region Variables
 	public float scoreMultiplier = 30.0f;
@@ -53,4 +56,20 @@ public class RoadDefinition : MonoBehaviour
 	{
 	}
 	#endregion
+
+	public static int GetNearestVectorIndex(List<Vector3> list, Vector3 position, float range)
+	{
+		int index = -1;
+		float nearest = range * range;
+		for (int i = 0; null != list && i < list.Count; ++i)
+		{
+			float distance = (list[i] - position).sqrMagnitude;
+			if (distance <= nearest)
+			{
+				nearest = distance;
+				index = i;
+			}
+		}
+		return index;
+	}
 }

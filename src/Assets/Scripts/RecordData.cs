@@ -1,0 +1,6 @@
+public class RecordData
+{
+	public float timeEclipse;
+	public float posX, posY, posZ;
+	public float rotW, rotX, rotY, rotZ;
+}

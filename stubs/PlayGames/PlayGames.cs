@@ -1,0 +1,147 @@
+// Stand-in for Google Play Games services (sign-in, leaderboards, achievements, real-time multiplayer rooms)
+// behind the project's 뉒.뉄 interface. A quick game opens a room after 2 s, an invitation after 3 s (simulated time);
+// the room holds you ("me") and one opponent ("opponent"), and every message sent is serialized, read back
+// and delivered to the receive callbacks as coming from the opponent (a loop-back room).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace 뉒
+{
+	public class 뉌 : 뉄
+	{
+		public event Action<bool> OnMultiplayerStateChanged;
+
+		private const float kQuickGameWait = 2f;
+		private const float kInvitationWait = 3f;
+		private bool connected;
+		private bool roomOpen;
+		private int request;	// Counts requests; a pending request is dropped when it changes
+		private readonly 뉦 self = new 뉦("me", true);
+		private readonly List<뉦> participants = new List<뉦>();
+		private readonly List<눢> authCallbacks = new List<눢>();
+		private readonly List<눀> receiveCallbacks = new List<눀>();
+		private PlayGamesRunner runner;
+
+		public void 눊()
+		{
+			Debug.Log("[PlayGames] activated");
+		}
+
+		public void 뉒(눢 onAuth)
+		{
+			authCallbacks.Add(onAuth);
+		}
+
+		public void 뉒(눀 onReceive)
+		{
+			receiveCallbacks.Add(onReceive);
+		}
+
+		public 뉦 뉈()
+		{
+			return self;
+		}
+
+		public List<뉦> 눟()
+		{
+			return participants;
+		}
+
+		public 뉦 뉳(string participantId)
+		{
+			return participants.Find(p => p.id == participantId);
+		}
+
+		public void 뉒(bool reliable, 뉯 message, byte uin)
+		{
+			if (!roomOpen || message == null)
+				return;
+			byte[] bytes = MessageSerializer.Serialize(message, uin);
+			byte readUin = 0;
+			뉯 received = MessageSerializer.Deserialize(bytes, ref readUin);
+			foreach (눀 callback in receiveCallbacks.ToArray())
+				callback(true, "opponent", received);
+		}
+
+		public void 뉒(uint variant)
+		{
+			StartRequest("quick game", variant, kQuickGameWait);
+		}
+
+		public void 눂(uint variant)
+		{
+			StartRequest("invitation", variant, kInvitationWait);
+		}
+
+		public void SignIn()
+		{
+			connected = true;
+			Debug.Log("[PlayGames] signed in");
+		}
+
+		public void SignOut()
+		{
+			connected = false;
+			Debug.Log("[PlayGames] signed out");
+		}
+
+		public bool Connected()
+		{
+			return connected;
+		}
+
+		public void ShowLeaderboard()
+		{
+			Debug.Log("[PlayGames] leaderboard shown");
+		}
+
+		public void ShowAchievements()
+		{
+			Debug.Log("[PlayGames] achievements shown");
+		}
+
+		public void CancelRequest()
+		{
+			++request;
+			roomOpen = false;
+			participants.Clear();
+			Debug.Log("[PlayGames] request cancelled");
+			if (OnMultiplayerStateChanged != null)
+				OnMultiplayerStateChanged(false);
+		}
+
+		private void StartRequest(string kind, uint variant, float wait)
+		{
+			if (!connected)
+				return;
+			int id = ++request;
+			roomOpen = false;
+			participants.Clear();
+			Debug.Log("[PlayGames] " + kind + " requested (variant " + variant + ")");
+			if (runner == null)
+				runner = new GameObject("PlayGamesRunner").AddComponent<PlayGamesRunner>();
+			runner.StartCoroutine(OpenRoomAfter(wait, id));
+		}
+
+		private IEnumerator OpenRoomAfter(float wait, int id)
+		{
+			yield return new WaitForSeconds(wait);
+			if (id != request)
+				yield break;
+			participants.Add(self);
+			participants.Add(new 뉦("opponent", false));
+			roomOpen = true;
+			Debug.Log("[PlayGames] room open: me and opponent");
+			foreach (눢 callback in authCallbacks.ToArray())
+				callback(true);
+			if (OnMultiplayerStateChanged != null)
+				OnMultiplayerStateChanged(true);
+		}
+	}
+
+	internal class PlayGamesRunner : MonoBehaviour	// Runs the waits of the requests
+	{
+	}
+}
