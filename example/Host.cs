@@ -217,6 +217,11 @@ public static class Host
 		return sb.ToString().TrimEnd('\n');
 	}
 
+	static float Signed(float angle)	// -180 to 180 degrees
+	{
+		return Mathf.DeltaAngle(0f, angle);
+	}
+
 	static string Hud(GameManager game)
 	{
 		RaceStartLights lights = Object.FindObjectOfType<RaceStartLights>();
@@ -233,14 +238,14 @@ public static class Host
 			}
 		}
 		string hud = String.Format("  hud: speed needle {0:F0}, rpm needle {1:F0}, start lights {2}, map blimps [{3}], camera at {4}",
-			game.speedIndicator.anj.localEulerAngles.z, game.rpmIndicator.anj.localEulerAngles.z, light, String.Join(" ", blimps), Xz(game.carCamera.transform));
+			Signed(game.speedIndicator.anj.localEulerAngles.z), Signed(game.rpmIndicator.anj.localEulerAngles.z), light, String.Join(" ", blimps), Xz(game.carCamera.transform));
 		RoarCar car = game.currentPlayer;
 		if (null != car && null != car.GetComponentInChildren<Hands>())
 		{
 			Hands hands = car.GetComponentInChildren<Hands>();
 			CarG6Behaviour lamps = car.GetComponent<CarG6Behaviour>();
-			hud += String.Format(", wheel {0:F0}, right hand {1:F0}, left hand {2:F0}, brake lights {3}", car.wheelsRoot.localEulerAngles.z,
-				hands.뉩.localEulerAngles.x, hands.amo.localEulerAngles.x, lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity") > 0 ? "on" : "off");
+			hud += String.Format(", wheel {0:F0}, right hand {1:F0}, left hand {2:F0}, brake lights {3}", Signed(car.wheelsRoot.localEulerAngles.z),
+				Signed(hands.뉩.localEulerAngles.x), Signed(hands.amo.localEulerAngles.x), lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity") > 0 ? "on" : "off");
 		}
 		return hud;
 	}

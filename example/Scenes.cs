@@ -48,7 +48,7 @@ public static class Scenes
 		"m_goTrackSelection: m_spriteTrackS m_spriteTrackT1",
 		"m_goChooseTrack: m_spriteChooseTrackS m_spriteChooseTrackT1 m_spriteChooseTrackT2",
 		"m_goMultiplayer: m_spriteMultiQuick m_spriteMultiChallenge",
-		"m_goMultiplayerStatus: m_labelMultiplayerStatus m_goMultiplayerFailed m_goTouchBlock",
+		"m_goMultiplayerStatus: m_labelMultiplayerStatus m_goTouchBlock",
 		"m_goChallenge: m_textureChallengeIcon m_labelChallenge m_goChallengeCompleted m_goChallengeLocked m_labelChallengeCashReward m_labelChallengeLap m_labelChallengeText m_labelChallengeInfo m_labelChallengeIndex m_goChallengePrevious m_goChallengeNext",
 		"m_inputForName: m_goNameOption",
 	};
@@ -189,8 +189,8 @@ public static class Scenes
 				speed.maxDriveForce = 6000f + 1000f * level;
 				CarUpgradePack handling = Add<CarUpgradePack>(spec.name + "_Handling_" + level, upgrades.transform);
 				handling.price = spec.value / 40 + 200 * level;
-				handling.tireFriction = 3f + 0.25f * level;
-				handling.sideFrictionFront = handling.sideFrictionRear = 1f + 0.1f * level;
+				handling.tireFriction = 1f + 0.1f * level;
+				handling.sideFrictionFront = handling.sideFrictionRear = 3f + 0.25f * level;
 				handling.maxSteerAngle = 35f + 3f * level;
 				CarUpgradePack braking = Add<CarUpgradePack>(spec.name + "_Braking_" + level, upgrades.transform);
 				braking.price = spec.value / 50 + 150 * level;
@@ -217,7 +217,7 @@ public static class Scenes
 		for (int i = 0; i < 4; ++i)
 		{
 			Transform slot = Obj("Grid" + i, game.transform).transform;
-			slot.position = new Vector3(-6f - 8f * (i / 2), 0.1f, -hw + (i % 2 == 0 ? -3f : 3f));
+			slot.position = new Vector3(-6f - 8f * (i / 2), 0.1f, -hw + (i % 2 == 0 ? -1.5f : 1.5f));	// Within 2 m of the waypoints, where RoarCar finds its respawn waypoint
 			slot.rotation = Quaternion.Euler(0, 90, 0);
 			game.gridPositions.Add(slot);
 		}
@@ -240,7 +240,8 @@ public static class Scenes
 		vehicle.maxSpeedForward = spec.topSpeed;
 		vehicle.maxDriveForce = 6000f;
 		vehicle.maxBrakeForce = 12000f;
-		vehicle.tireFriction = 3f;
+		foreach (EVP.Wheel wheel in vehicle.wheels)	// EVP's tire friction stays 1, so that a boost (2) raises the grip
+			wheel.sidewayFrictionFactor = 3f;
 		car.AddComponent<EVP.VehicleAudio>();
 		RoarCar roar = car.AddComponent<RoarCar>();
 		roar.carValue = spec.value;

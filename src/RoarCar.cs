@@ -649,7 +649,7 @@ public class RoarCar : MonoBehaviour
         secondCheckpointReached = false;
         checkpointTime = 0;
         secondCheckpointTime = 0;
-        lapStartTime = 0;
+        lapStartTime = Time.time;
         SetGoingForward(true);
         idleCheckTime = Time.time;
         lastPosition = transform.position;

@@ -155,10 +155,19 @@ public class GameManager : MonoBehaviour
 
 		while (mode == EnGameModeType.Multiplayer && !NetworkUtils.눪())
 		{
+			if (NetworkUtils.Instance().눟().Count < 2)	// The room closed before the opponent was ready: back to the garage
+			{
+				StartCoroutine(ReturnToGarage());
+				yield break;
+			}
 			yield return null;
 		}
 
 		startTime = Time.time;
+		foreach (RoarCar car in cars)
+		{
+			car.OnReset();
+		}
 		SetState(EState.InRace);
 	}
 
@@ -232,6 +241,10 @@ public class GameManager : MonoBehaviour
 
 	public int GetMaxLaps()
 	{
+		if (mode == EnGameModeType.MainMenu)	// The garage's backdrop race has no end, though the garage's GUI sets the static mode
+		{
+			return int.MaxValue;
+		}
 		if (mode == EnGameModeType.Challenge && null != ChallengeManager.GetCurChallenge())
 		{
 			return ChallengeManager.GetCurChallenge().m_nLapsNum;

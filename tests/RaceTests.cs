@@ -1,0 +1,300 @@
+// Jobs 8-10: the race from the garage (start, controls, laps, idle respawn, AI opponents, finish, challenge reward), its HUD and the ghost.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using S = GameManager.EState;
+
+public class RaceTests
+{
+	static GameManager Gm { get { return GameManager.getInstance(); } }
+	static RoarCar Me { get { return Gm.currentPlayer; } }
+	static List<RoarCar> Ais { get { return Gm.GetCars().Where(c => c != Me && null != c.GetComponent<CarAI>()).ToList(); } }
+	static List<Vector3> Road { get { return RoadDefinition.instance.waypoints; } }
+	static readonly Vector3 Up = new Vector3(0, 0.1f, 0);
+	static RoarCar Ai(string name) { return Ais.First(c => c.name == name); }
+	static EVP.VehicleController Evp(RoarCar car) { return car.GetComponent<EVP.VehicleController>(); }
+
+	static bool Until(Func<bool> done, float seconds)
+	{
+		for (float end = Time.time + seconds; !done() && Time.time < end; )
+			Engine.Step();
+		return done();
+	}
+
+	static void Start(params string[] taps)	// From the garage: car page -> game mode -> next page -> start
+	{
+		Game.Tap(taps.Length > 0 ? taps : new[] { "m_spriteMenu", "m_spriteMenu", "m_spriteMenu" });
+		Host.Wait(0.5f);
+		Assert.Equal(S.waitingStart, Gm.GetCurrentState());
+	}
+
+	static void Angle(float expected, float actual, float within = 1f)
+	{
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(expected, actual)) <= within, expected + " != " + actual);
+	}
+
+	static void Near(Vector3 expected, Vector3 actual, float within)
+	{
+		Assert.True(Vector3.Distance(expected, actual) <= within, expected + " != " + actual);
+	}
+
+	[Fact]
+	public void QuickRaceStartsAfterTheLightsAndThePlayersControlsDriveTheCar()
+	{
+		Game.NewGarage();
+		Start();
+		Assert.Equal("t1", Application.loadedLevelName);
+		Assert.Equal(4, Gm.GetCars().Count);
+		Assert.Equal("G6", Me.name);
+		Host.Wait(1f);
+		Assert.All(Gm.GetCars(), c => Assert.Equal(0f, c.GetSpeed()));
+		Assert.Equal(0f, Me.GetRaceTime());
+		Assert.True(Until(() => Gm.GetCurrentState() == S.InRace, 3f));
+		Host.Wait(1.5f);
+		Assert.All(Gm.GetCars(), c => Assert.True(c.GetForwardSpeed() > 5f, c.name));
+
+		float yaw = Me.transform.eulerAngles.y;
+		Host.Hold("left", 1f);
+		Assert.Equal(-1f, Me.GetSteering());
+		Assert.True(Mathf.DeltaAngle(yaw, Me.transform.eulerAngles.y) < -10f);
+		yaw = Me.transform.eulerAngles.y;
+		Host.Hold("right", 1f);
+		Assert.Equal(1f, Me.GetSteering());
+		Assert.True(Mathf.DeltaAngle(yaw, Me.transform.eulerAngles.y) > 10f);
+
+		float speed = Me.GetForwardSpeed();
+		Host.Hold("brake", 1f);
+		Assert.True(Me.GetForwardSpeed() < speed - 5f);
+		Host.Hold("brake", 2f);
+		Assert.Equal(0f, Me.GetSpeed());
+		Vector3 stop = Me.transform.position;
+		Host.Hold("reverse", 2f);
+		Assert.True(Me.GetForwardSpeed() < -5f);
+		Assert.True(Vector3.Dot(Me.transform.position - stop, Me.transform.forward) < -5f);
+	}
+
+	[Fact]
+	public void HudShowsLightsNeedlesFpsCameraHandsAndBrakeLights()
+	{
+		Game.NewGarage();
+		Start();
+		RaceStartLights lights = Object.FindObjectOfType<RaceStartLights>();
+		Transform speedNeedle = Gm.speedIndicator.anj, rpmNeedle = Gm.rpmIndicator.anj;
+		Hands hands = Me.GetComponentInChildren<Hands>();
+		CarG6Behaviour lamps = Me.GetComponent<CarG6Behaviour>();
+		Func<float> brakeLight = () => lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity");
+		Host.Wait(1f);
+		Assert.True(lights.aoo.activeSelf && !lights.눂.activeSelf);
+		Angle(120f, speedNeedle.localEulerAngles.z);
+		Angle(96f, rpmNeedle.localEulerAngles.z);
+		Assert.Equal("30.00 FPS", Object.FindObjectOfType<HudFps>().GetComponent<UILabel>().text);
+		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
+		Host.Wait(0.1f);
+		Assert.True(!lights.aoo.activeSelf && lights.눂.activeSelf);
+		Host.Wait(3f);
+		Assert.True(!lights.aoo.activeSelf && !lights.눂.activeSelf);
+
+		float kmh = Me.GetSpeedKmh(), rpm = Me.GetEngineRpm();
+		Engine.Step();	// The needles show the car's last frame
+		Assert.True(kmh > 50f && rpm > 1000f);
+		Angle(120f - kmh * 0.96f, speedNeedle.localEulerAngles.z);
+		Angle(120f - rpm * 0.03f, rpmNeedle.localEulerAngles.z);
+		Vector3 back = Gm.carCamera.transform.position - Me.transform.position;
+		Assert.InRange(back.y, 1.1f, 1.4f);
+		Assert.InRange(new Vector3(back.x, 0, back.z).magnitude, 5.5f, 6.5f);
+		Assert.True(Vector3.Dot(back, Me.transform.forward) < -5.5f);
+
+		Host.Hold("left", 1f);
+		Angle(70f, Me.wheelsRoot.localEulerAngles.z);
+		Angle(330f, hands.amo.localEulerAngles.x);
+		Angle(0f, hands.뉩.localEulerAngles.x);
+		Host.Hold("right", 1f);
+		Angle(290f, Me.wheelsRoot.localEulerAngles.z);
+		Angle(330f, hands.뉩.localEulerAngles.x);
+		Angle(0f, hands.amo.localEulerAngles.x);
+
+		Assert.Equal(0f, brakeLight());
+		Host.Hold("brake", 0.5f);
+		Assert.Equal(3f, brakeLight());
+		Engine.Step();
+		Assert.Equal(0f, brakeLight());
+	}
+
+	[Fact]
+	public void ACarLeftStandingIsPutBackOnItsWaypointAndAnAiCarLostOffTheTrackSlowsToTurnAndIsBroughtBack()
+	{
+		Game.NewGarage();
+		Start();
+		Evp(Me).enabled = false;
+		Vector3 grid = Me.transform.position;
+		int i = RoadDefinition.GetNearestVectorIndex(Road, grid, 1000f);
+		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
+		float start = Time.time;
+		Assert.True(Until(() => Vector3.Distance(grid, Me.transform.position) > 0.01f, 3f));
+		Assert.InRange(Time.time - start, 1.9f, 2.2f);
+		Near(Road[i] + Up, Me.transform.position, 0.01f);
+		Assert.True(Vector3.Angle(Me.transform.forward, Road[i + 1] - Road[i]) < 1f);
+
+		RoarCar lost = Ai("Mustang");
+		Assert.True(Until(() => lost.GetSpeed() > 36f, 15f));
+		lost.transform.position += new Vector3(800f, 0, 0);
+		start = Time.time;
+		Assert.True(Until(() => lost.GetBrakeInput() > 0.1f && lost.GetBrakeInput() < 1f, 0.5f));
+		Host.Wait(1f);
+		Assert.InRange(lost.GetSpeed(), 20f, 35.5f);
+		Assert.True(Until(() => lost.transform.position.x < 300f, 12f));
+		Assert.InRange(Time.time - start, 8f, 10.1f);
+		Assert.Contains(Road, w => Vector3.Distance(w + Up, lost.transform.position) < 0.01f);
+		Host.Wait(5f);
+		Assert.True(lost.GetSpeed() > 20f);
+	}
+
+	[Fact]
+	public void AiOpponentsDriveRoundTheGarageWithoutEndBoostWhileBehindAndStopAfterTheirLaps()
+	{
+		Game.NewGarage();
+		Assert.Equal(3, Ais.Count);
+		Assert.True(Until(() => Ais.All(c => c.GetLap() >= 2), 70f));
+		Host.Wait(2f);
+		Assert.All(Ais, c => Assert.True(!c.IsStopped() && c.GetSpeed() > 20f, c.name));
+
+		Start();
+		Host.Auto(true);
+		RoarCar mustang = Ai("Mustang");
+		float top = Evp(mustang).maxSpeedForward;
+		Assert.True(Until(() => Evp(mustang).maxSpeedForward == 2 * top, 5f));
+		Assert.True(Me.GetWaypoint() > mustang.GetWaypoint() + 1);
+		Assert.True(Until(() => Evp(mustang).maxSpeedForward == top, 20f));
+		Assert.True(Me.GetWaypoint() <= mustang.GetWaypoint() + 1);
+		RoarCar veyron = Ai("Veyron");
+		Assert.True(Until(() => veyron.GetLap() == 2, 50f));
+		float speed = veyron.GetSpeed();
+		Host.Wait(1f);
+		Assert.True(Gm.GetCurrentState() == S.InRace && Me.GetLap() < 2);
+		Assert.True(veyron.IsStopped() && veyron.GetBrakeInput() == 1f && veyron.GetThrottleInput() == 0f);
+		Assert.True(veyron.GetSpeed() < speed - 8f);
+	}
+
+	[Fact]
+	public void ALapCountsOnlyWhenBothCheckpointsWerePassedInOrder()
+	{
+		Game.NewGarage();
+		Start();
+		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
+		RoadDefinition road = RoadDefinition.instance;
+		Action<GameObject[]> pass = gates =>
+		{
+			foreach (GameObject gate in gates)
+			{
+				Me.transform.position = gate.transform.position;
+				Engine.Step();
+				Me.transform.position = Vector3.zero;
+				Engine.Step();
+			}
+		};
+		Host.Wait(2f);
+		Assert.True(Me.transform.position.x > 3f && 0 == Me.GetLap());
+		pass(new[] { road.secondCheckpoint, road.firstCheckpoint, road.finishLine, road.firstCheckpoint, road.finishLine });
+		Assert.Equal(0, Me.GetLap());
+		pass(new[] { road.secondCheckpoint, road.finishLine });
+		Assert.Equal(1, Me.GetLap());
+		pass(new[] { road.secondCheckpoint, road.finishLine });
+		Assert.Equal(1, Me.GetLap());
+	}
+
+	[Fact]
+	public void LapsCountThroughTheCheckpointsTheFinishSavesTheBestRunAndTheNextRaceReplaysItAsAGhost()
+	{
+		Game.NewGarage();
+		Start();
+		Vector3 grid = Me.transform.position;
+		Host.Auto(true);
+		Dictionary<int, Vector3> path = new Dictionary<int, Vector3>();
+		Func<int, Func<bool>> lap = n => () => { path.TryAdd((int)Gm.GetTimer(), Me.transform.position); return Me.GetLap() == n; };
+		Assert.True(Until(lap(1), 30f));
+		float first = Me.GetLastLapDuration();
+		Assert.InRange(first, 20f, 28f);
+		Assert.Equal(Gm.GetTimer(), first, 0.05f);
+		Assert.Equal(Gm.GetTimer(), Me.GetRaceTime(), 0.05f);
+		Assert.True(Until(() => lap(1)() && Me.GetWaypoint() > Road.Count - 15 && Gm.GetTimer() > first + 5f, 30f));
+		Host.Auto(false);
+		Assert.True(Until(lap(2), 3f));
+		Assert.InRange(Me.GetLastLapDuration(), 18f, 23f);
+		Assert.Equal(first + Me.GetLastLapDuration(), Me.GetRaceTime(), 0.05f);
+		Assert.Equal(S.waitingForPlayers, Gm.GetCurrentState());
+		Assert.InRange(Me.GetTimeAbove100(), 20f, Me.GetTimeAbove50());
+		Assert.True(Me.GetTimeAbove50() < Me.GetRaceTime());
+		float speed = Me.GetSpeed();
+		Host.Wait(1.2f);
+		Assert.True(Me.GetBrakeInput() == 1f && Me.GetSpeed() < speed - 8f);
+		Assert.True(new FileInfo(Path.Combine(Game.DataPath, "best_t1")).Length > 32 * 1000);
+		Assert.Equal("G6", PlayerPrefs.GetString("bestcar_t1"));
+		Assert.Equal(Me.GetDistance(), PlayerPrefs.GetFloat("bestdistance_t1"), 20f);
+		Host.Wait(4f);
+		Assert.True(Gm.garageGui.activeSelf && !Gm.raceHud.activeSelf);
+		Assert.Equal("CAR SELECTION", Game.Label("m_labelMenuPage"));
+		Assert.Null(Me);
+
+		Start();
+		RoarCar ghost = Gm.GetCars().Single(c => c.isGhost);
+		Assert.Equal("G6_ghost", ghost.name);
+		Assert.NotNull(ghost.GetComponent<CarRecordPlayer>());
+		Near(grid, ghost.transform.position, 0.1f);
+		Transform map = Object.FindObjectOfType<MapView>().transform;
+		Assert.Equal(2, map.childCount);
+		foreach (int t in new[] { 5, 12, 20, 30 })
+		{
+			Until(() => Gm.GetTimer() >= t, 40f);
+			Near(path[t], ghost.transform.position, 8f);
+			Vector3 p = ghost.transform.position;
+			Engine.Step();	// The blimp shows the ghost's last frame
+			Near(new Vector3(p.x / 260f * 200f, p.z / 150f * 200f, 0), map.GetChild(1).localPosition, 0.01f);
+		}
+	}
+
+	[Fact]
+	public void AChallengeLostPaysNothingAndAWonOnePaysItsRewardAndIsMarkedCompleted()
+	{
+		Game.NewGarage();
+		int money = Registry.money;
+		string[] challenge = { "m_spriteMenu", "m_spriteChallenge", "m_spriteMenu", "m_spriteMenu" };
+		Start(challenge);
+		Assert.Equal(GameManager.EnGameModeType.Challenge, GameManager.GetGameMode());
+		Assert.Equal(1, Gm.GetMaxLaps());
+		Host.Auto(true);
+		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
+		Assert.Contains(Ais, c => c.GetLap() == 1);
+		Host.Wait(5f);
+		Assert.Equal(money, Registry.money);
+		Assert.Equal(0, Registry.chapterIndex);
+
+		Start(challenge);
+		foreach (RoarCar c in Ais)
+			Evp(c).enabled = false;
+		Host.Auto(true);
+		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
+		Assert.Equal(money + 500, Registry.money);
+		Assert.Equal(1, Registry.chapterIndex);
+		Host.Wait(5f);
+		Game.Restart();
+		Assert.Equal(money + 500, Registry.money);
+		Game.Tap("m_spriteMenu", "m_spriteChallenge", "m_spriteMenu");
+		Assert.Equal("Speedway", Game.Label("m_labelChallenge"));
+		Assert.False(Game.Gui.m_goChallengeLocked.activeSelf || Game.Gui.m_goChallengeCompleted.activeSelf);
+		Game.Tap("m_goChallengePrevious");
+		Assert.Equal("Rookie Cup", Game.Label("m_labelChallenge"));
+		Assert.True(Game.Gui.m_goChallengeCompleted.activeSelf);
+
+		Start("m_spriteMenu");
+		foreach (RoarCar c in Ais)
+			Evp(c).enabled = false;
+		Host.Auto(true);
+		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
+		Assert.Equal(money + 1000, Registry.money);
+		Assert.Equal(1, Registry.chapterIndex);
+	}
+}
