@@ -227,6 +227,12 @@ public static class Scenes
 		game.carCamera.gameObject.AddComponent<Camera>();
 		game.carCamera.distance = 6f;
 		game.carCamera.height = 2f;
+		PositionFixer sky = Add<PositionFixer>("SkyDome", null);	// The sky stays round the camera
+		sky.aom = game.carCamera.transform;
+		sky.뉳 = sky.뉧 = true;
+		sky.aon = false;
+		sky.눂 = true;
+		Add<RotationFixer>("Compass", game.raceHud.transform).target = game.carCamera.transform;
 	}
 
 	static GameObject MakeCar(CarSpec spec)

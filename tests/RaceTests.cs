@@ -107,6 +107,9 @@ public class RaceTests
 		Assert.InRange(back.y, 1.1f, 1.4f);
 		Assert.InRange(new Vector3(back.x, 0, back.z).magnitude, 5.5f, 6.5f);
 		Assert.True(Vector3.Dot(back, Me.transform.forward) < -5.5f);
+		Transform camera = Gm.carCamera.transform, sky = Host.Find("SkyDome").transform;
+		Assert.Equal(new[] { camera.position.x, camera.position.z, 0f }, new[] { sky.position.x, sky.position.z, sky.position.y });
+		Assert.True(Quaternion.Angle(camera.rotation, Host.Find("Compass").transform.rotation) < 1f);
 
 		Host.Hold("left", 1f);
 		Angle(70f, Me.wheelsRoot.localEulerAngles.z);
