@@ -114,11 +114,11 @@ namespace UnityEngine
 			Random.Reset();
 		}
 
-		internal static void LoadAsync(AsyncOperation op, string name, int frames)
+		internal static void LoadAsync(AsyncOperation op, string name)
 		{
 			loading = op;
 			loadingName = name;
-			loadingFrames = frames;
+			loadingFrames = 0;
 		}
 
 		static void UpdateLoading()
@@ -354,13 +354,11 @@ namespace UnityEngine
 				return null;
 			}
 			Coroutine c = new Coroutine { owner = b };
-			c.stack.Push(routine);
+			c.routine = routine;
 			coroutines.Add(c);
 			Advance(c);
 			return c;
 		}
-
-		internal static void StopCoroutines(MonoBehaviour b) { foreach (Coroutine c in coroutines) if (c.owner == b) c.done = true; }
 
 		internal static void StopInactiveCoroutines()
 		{
@@ -374,7 +372,6 @@ namespace UnityEngine
 				if (c.done) continue;
 				if (c.owner.destroyed || !c.owner.go.activeInHierarchy) { c.done = true; continue; }
 				if (c.frame == frameCount || time + 1e-6 < c.resumeAt) continue;
-				if ((c.waitFor != null && !c.waitFor.done) || (c.waitOp != null && !c.waitOp.isDone)) continue;
 				Advance(c);
 			}
 			coroutines.RemoveAll(c => c.done);
@@ -383,30 +380,10 @@ namespace UnityEngine
 		static void Advance(Coroutine c)
 		{
 			c.frame = frameCount;
-			c.waitFor = null;
-			c.waitOp = null;
 			c.resumeAt = 0;
-			while (!c.done)
-			{
-				IEnumerator top = c.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); c.done = true; return; }
-				if (!more)
-				{
-					c.stack.Pop();
-					if (c.stack.Count > 0) continue;
-					c.done = true;
-					foreach (Coroutine k in coroutines.ToArray()) if (!k.done && k.waitFor == c) Advance(k);	// the waiting one goes on at once
-					return;
-				}
-				object y = top.Current;
-				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
-				if (y is Coroutine other) { if (other.done) continue; c.waitFor = other; return; }
-				if (y is AsyncOperation op) { if (op.isDone) continue; c.waitOp = op; return; }
-				if (y is WaitForSeconds w) c.resumeAt = time + w.seconds;
-				return;
-			}
+			try { c.done = !c.routine.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e); c.done = true; }
+			if (!c.done && c.routine.Current is WaitForSeconds w) c.resumeAt = time + w.seconds;
 		}
 	}
 
@@ -421,12 +398,10 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal bool done;
 		internal int frame;
 		internal double resumeAt;
-		internal Coroutine waitFor;
-		internal AsyncOperation waitOp;
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -481,15 +456,8 @@ namespace UnityEngine
 				return null;
 			}
 			AsyncOperation op = new AsyncOperation();
-			Engine.LoadAsync(op, name, 0);
+			Engine.LoadAsync(op, name);
 			return op;
-		}
-
-		// Switches at the end of the frame.
-		public static void LoadLevel(string name)
-		{
-			if (!Engine.HasScene(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
-			Engine.LoadAsync(new AsyncOperation(), name, 10);
 		}
 
 		public static void Quit() { Console.WriteLine("Application.Quit"); Engine.quitRequested = true; }
@@ -538,8 +506,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Data[key] = value ?? ""; }
 		public static void SetInt(string key, int value) { Data[key] = value; }
 		public static void SetFloat(string key, float value) { Data[key] = value; }
-		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { Data.Remove(key); }
 		public static void DeleteAll() { Data.Clear(); }
 
 		public static void Save()

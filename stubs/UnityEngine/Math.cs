@@ -227,9 +227,7 @@ namespace UnityEngine
 		const int DefaultSeed = 12345;
 		static System.Random rng = new System.Random(DefaultSeed);
 
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-		internal static void Reset() { InitState(DefaultSeed); }
-		public static float value { get { return (float)rng.NextDouble(); } }
+		internal static void Reset() { rng = new System.Random(DefaultSeed); }
 		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 	}

@@ -128,13 +128,6 @@ namespace UnityEngine
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour b && !b.destroyed) Engine.Call(b, methodName, new object[] { value });
 		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && !g.IsPrefab && g.activeInHierarchy && g.objName == name) return g;
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -148,7 +141,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 		internal virtual void OnCloned() { }
@@ -158,7 +150,6 @@ namespace UnityEngine
 	{
 		internal bool on = true;
 		public bool enabled { get { return on; } set { on = value; } }
-		public bool isActiveAndEnabled { get { return on && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -166,8 +157,6 @@ namespace UnityEngine
 		internal bool awoken, started, awakeQueued;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -224,8 +213,6 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(lr) * ((ReferenceEquals(parentT, null) ? p : parentT.InverseTransformPoint(p)) - lp);
 			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
