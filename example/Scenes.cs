@@ -6,8 +6,9 @@ using UnityEngine;
 
 public static class Scenes
 {
-	const float Spacing = 2.5f;	// Metres between waypoints
+	const float Spacing = 8f;	// Metres between waypoints: CarAI takes them one by one (it moves on within 8 m) and boosts when a whole one behind
 	const float RoadWidth = 16f;
+	const float Grip = 4f;	// Sideways friction: enough for every car at its top speed, upgrades bought, in the tightest corner (s, 55 m)
 
 	class CarSpec
 	{
@@ -190,7 +191,7 @@ public static class Scenes
 				CarUpgradePack handling = Add<CarUpgradePack>(spec.name + "_Handling_" + level, upgrades.transform);
 				handling.price = spec.value / 40 + 200 * level;
 				handling.tireFriction = 1f + 0.1f * level;
-				handling.sideFrictionFront = handling.sideFrictionRear = 3f + 0.25f * level;
+				handling.sideFrictionFront = handling.sideFrictionRear = Grip + 0.25f * level;
 				handling.maxSteerAngle = 35f + 3f * level;
 				CarUpgradePack braking = Add<CarUpgradePack>(spec.name + "_Braking_" + level, upgrades.transform);
 				braking.price = spec.value / 50 + 150 * level;
@@ -217,7 +218,7 @@ public static class Scenes
 		for (int i = 0; i < 4; ++i)
 		{
 			Transform slot = Obj("Grid" + i, game.transform).transform;
-			slot.position = new Vector3(-6f - 8f * (i / 2), 0.1f, -hw + (i % 2 == 0 ? -1.5f : 1.5f));	// Within 2 m of the waypoints, where RoarCar finds its respawn waypoint
+			slot.position = road.waypoints[road.waypoints.Count - 1 - i / 2] + new Vector3(0, 0.1f, i % 2 == 0 ? -1.5f : 1.5f);	// Within 2 m of the waypoints, where RoarCar finds its respawn waypoint
 			slot.rotation = Quaternion.Euler(0, 90, 0);
 			game.gridPositions.Add(slot);
 		}
@@ -247,7 +248,7 @@ public static class Scenes
 		vehicle.maxDriveForce = 6000f;
 		vehicle.maxBrakeForce = 12000f;
 		foreach (EVP.Wheel wheel in vehicle.wheels)	// EVP's tire friction stays 1, so that a boost (2) raises the grip
-			wheel.sidewayFrictionFactor = 3f;
+			wheel.sidewayFrictionFactor = Grip;
 		car.AddComponent<EVP.VehicleAudio>();
 		RoarCar roar = car.AddComponent<RoarCar>();
 		roar.carValue = spec.value;

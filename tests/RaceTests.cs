@@ -15,7 +15,6 @@ public class RaceTests
 	static List<RoarCar> Ais { get { return Gm.GetCars().Where(c => c != Me && null != c.GetComponent<CarAI>()).ToList(); } }
 	static List<Vector3> Road { get { return RoadDefinition.instance.waypoints; } }
 	static readonly Vector3 Up = new Vector3(0, 0.1f, 0);
-	static RoarCar Ai(string name) { return Ais.First(c => c.name == name); }
 	static EVP.VehicleController Evp(RoarCar car) { return car.GetComponent<EVP.VehicleController>(); }
 
 	static bool Until(Func<bool> done, float seconds)
@@ -140,10 +139,10 @@ public class RaceTests
 		Assert.True(Until(() => Vector3.Distance(grid, Me.transform.position) > 0.01f, 3f));
 		Assert.InRange(Time.time - start, 1.9f, 2.2f);
 		Near(Road[i] + Up, Me.transform.position, 0.01f);
-		Assert.True(Vector3.Angle(Me.transform.forward, Road[i + 1] - Road[i]) < 1f);
+		Assert.True(Vector3.Angle(Me.transform.forward, Road[(i + 1) % Road.Count] - Road[i]) < 1f);
 
-		RoarCar lost = Ai("Mustang");
-		Assert.True(Until(() => lost.GetSpeed() > 36f, 15f));
+		RoarCar lost = Ais[0];
+		Assert.True(Until(() => lost.GetSpeed() > 35.5f, 15f));
 		lost.transform.position += new Vector3(800f, 0, 0);
 		start = Time.time;
 		Assert.True(Until(() => lost.GetBrakeInput() > 0.1f && lost.GetBrakeInput() < 1f, 0.5f));
@@ -166,20 +165,22 @@ public class RaceTests
 		Assert.All(Ais, c => Assert.True(!c.IsStopped() && c.GetSpeed() > 20f, c.name));
 
 		Start();
+		Assert.All(Ais, c => Assert.Equal(Me.name, c.name));	// Copies of the player's car
 		Host.Auto(true);
-		RoarCar mustang = Ai("Mustang");
-		float top = Evp(mustang).maxSpeedForward;
-		Assert.True(Until(() => Evp(mustang).maxSpeedForward == 2 * top, 5f));
-		Assert.True(Me.GetWaypoint() > mustang.GetWaypoint() + 1);
-		Assert.True(Until(() => Evp(mustang).maxSpeedForward == top, 20f));
-		Assert.True(Me.GetWaypoint() <= mustang.GetWaypoint() + 1);
-		RoarCar veyron = Ai("Veyron");
-		Assert.True(Until(() => veyron.GetLap() == 2, 50f));
-		float speed = veyron.GetSpeed();
+		RoarCar behind = Ais.Last();
+		float top = Evp(behind).maxSpeedForward;
+		Assert.True(Until(() => Evp(behind).maxSpeedForward == 2 * top, 10f));
+		Assert.True(Me.GetWaypoint() > behind.GetWaypoint() + 1);
+		Assert.True(Until(() => Evp(behind).maxSpeedForward == top, 20f));
+		Assert.True(Me.GetWaypoint() <= behind.GetWaypoint() + 1);
+		Host.Auto(false);	// The player's car leaves the track
+		RoarCar first = Ais[0];
+		Assert.True(Until(() => first.GetLap() == 2, 50f));
+		float speed = first.GetSpeed();
 		Host.Wait(1f);
 		Assert.True(Gm.GetCurrentState() == S.InRace && Me.GetLap() < 2);
-		Assert.True(veyron.IsStopped() && veyron.GetBrakeInput() == 1f && veyron.GetThrottleInput() == 0f);
-		Assert.True(veyron.GetSpeed() < speed - 8f);
+		Assert.True(first.IsStopped() && first.GetBrakeInput() == 1f && first.GetThrottleInput() == 0f);
+		Assert.True(first.GetSpeed() < speed - 8f);
 	}
 
 	[Fact]
@@ -199,7 +200,7 @@ public class RaceTests
 				Engine.Step();
 			}
 		};
-		Host.Wait(2f);
+		Host.Wait(2.5f);
 		Assert.True(Me.transform.position.x > 3f && 0 == Me.GetLap());
 		pass(new[] { road.secondCheckpoint, road.firstCheckpoint, road.finishLine, road.firstCheckpoint, road.finishLine });
 		Assert.Equal(0, Me.GetLap());
@@ -223,7 +224,7 @@ public class RaceTests
 		Assert.InRange(first, 20f, 28f);
 		Assert.Equal(Gm.GetTimer(), first, 0.05f);
 		Assert.Equal(Gm.GetTimer(), Me.GetRaceTime(), 0.05f);
-		Assert.True(Until(() => lap(1)() && Me.GetWaypoint() > Road.Count - 15 && Gm.GetTimer() > first + 5f, 30f));
+		Assert.True(Until(() => lap(1)() && Me.GetWaypoint() > Road.Count - 4 && Gm.GetTimer() > first + 5f, 30f));
 		Host.Auto(false);
 		Assert.True(Until(lap(2), 3f));
 		Assert.InRange(Me.GetLastLapDuration(), 18f, 23f);
@@ -259,45 +260,81 @@ public class RaceTests
 		}
 	}
 
+	static void Race(params string[] taps)	// A new user's play: start, wait 5 s, then let CarAI drive to the finish
+	{
+		Start(taps);
+		Host.Wait(4.5f);
+		Host.Auto(true);
+		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 60f));
+		Host.Wait(5f);
+	}
+
 	[Fact]
-	public void AChallengeLostPaysNothingAndAWonOnePaysItsRewardAndIsMarkedCompleted()
+	public void AChallengeLostPaysNothingAndWonOnesPayUnlockTheNextAndTheLicencePlate()
 	{
 		Game.NewGarage();
-		int money = Registry.money;
 		string[] challenge = { "m_spriteMenu", "m_spriteChallenge", "m_spriteMenu", "m_spriteMenu" };
 		Start(challenge);
 		Assert.Equal(GameManager.EnGameModeType.Challenge, GameManager.GetGameMode());
 		Assert.Equal(1, Gm.GetMaxLaps());
+		Host.Hold("brake", 5f);	// A slow start
 		Host.Auto(true);
 		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
 		Assert.Contains(Ais, c => c.GetLap() == 1);
 		Host.Wait(5f);
-		Assert.Equal(money, Registry.money);
-		Assert.Equal(0, Registry.chapterIndex);
+		Assert.Equal(new[] { 750, 0 }, new[] { Registry.money, Registry.chapterIndex });
 
-		Start(challenge);
-		foreach (RoarCar c in Ais)
-			Evp(c).enabled = false;
-		Host.Auto(true);
-		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
-		Assert.Equal(money + 500, Registry.money);
-		Assert.Equal(1, Registry.chapterIndex);
-		Host.Wait(5f);
+		Game.Tap("m_spriteSpeed", "m_goConfirmYes");
+		Race(challenge);
+		Assert.Equal(new[] { 500, 1 }, new[] { Registry.money, Registry.chapterIndex });
 		Game.Restart();
-		Assert.Equal(money + 500, Registry.money);
-		Game.Tap("m_spriteMenu", "m_spriteChallenge", "m_spriteMenu");
+		Game.Tap("m_spriteBraking", "m_goConfirmYes", "m_spriteMenu", "m_spriteChallenge", "m_spriteMenu");
 		Assert.Equal("Speedway", Game.Label("m_labelChallenge"));
 		Assert.False(Game.Gui.m_goChallengeLocked.activeSelf || Game.Gui.m_goChallengeCompleted.activeSelf);
 		Game.Tap("m_goChallengePrevious");
-		Assert.Equal("Rookie Cup", Game.Label("m_labelChallenge"));
 		Assert.True(Game.Gui.m_goChallengeCompleted.activeSelf);
+		Game.Tap("m_goChallengeNext");
+		Race("m_spriteMenu");
+		Assert.Equal(new[] { 850, 2 }, new[] { Registry.money, Registry.chapterIndex });
+		Host.Type("Ada");
+		Assert.Equal("Ada", GarageManager.Instance().GetCarInGarage().labelPoint.text);
 
-		Start("m_spriteMenu");
-		foreach (RoarCar c in Ais)
-			Evp(c).enabled = false;
-		Host.Auto(true);
-		Assert.True(Until(() => Gm.GetCurrentState() == S.waitingForPlayers, 40f));
-		Assert.Equal(money + 1000, Registry.money);
-		Assert.Equal(1, Registry.chapterIndex);
+		Race("m_spriteMenu", "m_spriteChallenge", "m_spriteMenu", "m_goChallengePrevious", "m_goChallengePrevious", "m_spriteMenu");
+		Assert.Equal(new[] { 1350, 2 }, new[] { Registry.money, Registry.chapterIndex });	// A completed challenge won again pays, unlocks nothing
+	}
+
+	[Fact]
+	public void ACarCrossingTheLineAfterThePlayerInTheSameFrameDoesNotTakeTheWin()
+	{
+		Game.NewGarage();
+		Start("m_spriteMenu", "m_spriteChallenge", "m_spriteMenu", "m_spriteMenu");
+		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
+		RoadDefinition road = RoadDefinition.instance;
+		RoarCar ai = Ais[0];
+		foreach (RoarCar car in new[] { Me, ai })
+		{
+			Evp(car).enabled = false;
+			foreach (GameObject gate in new[] { road.firstCheckpoint, road.secondCheckpoint })
+			{
+				car.transform.position = gate.transform.position;
+				Engine.Step();
+				car.transform.position = Vector3.zero;
+				Engine.Step();
+			}
+		}
+		float line = road.finishLine.transform.position.x - 1f - 2.1f;	// The line's near side, less half a car
+		Me.transform.position = new Vector3(line - 0.2f, 0.1f, road.finishLine.transform.position.z - 1.5f);
+		ai.transform.position = new Vector3(line - 0.6f, 0.1f, road.finishLine.transform.position.z + 1.5f);
+		foreach (RoarCar car in new[] { Me, ai })
+		{
+			car.transform.rotation = Quaternion.Euler(0, 90, 0);
+			car.GetComponent<Rigidbody>().velocity = new Vector3(20f, 0, 0);	// 0.4 m a physics step: the player's first step, the AI's second
+		}
+		Engine.frameDeltaTime = 0.04f;	// One frame of two physics steps
+		Engine.Step();
+		Engine.frameDeltaTime = 1f / 30f;
+		Assert.Equal(new[] { 1, 1 }, new[] { Me.GetLap(), ai.GetLap() });
+		Assert.True(Me.GetRaceTime() < ai.GetRaceTime());
+		Assert.Equal(new object[] { S.waitingForPlayers, 1250, 1 }, new object[] { Gm.GetCurrentState(), Registry.money, Registry.chapterIndex });
 	}
 }

@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
 		{
 			for (int i = 0; i < aiCarCount && grid < gridPositions.Count; ++i)
 			{
-				RoarCar ai = PlaceCar(repository.CreateCarByIndex(i % repository.carList.Count), grid++);
+				RoarCar ai = PlaceCar(mode == EnGameModeType.MainMenu ? repository.CreateCarByIndex(i % repository.carList.Count) : repository.CreateCarByName(Registry.carName), grid++);	// Racing un-upgraded copies of the player's car
 				if (null != ai)
 				{
 					ai.gameObject.AddComponent<CarAI>();
@@ -210,7 +210,7 @@ public class GameManager : MonoBehaviour
 	{
 		foreach (RoarCar car in cars)
 		{
-			if (car != currentPlayer && !car.isGhost && car.GetLap() >= GetMaxLaps())
+			if (car != currentPlayer && !car.isGhost && car.GetLap() >= GetMaxLaps() && car.GetRaceTime() < currentPlayer.GetRaceTime())	// Crossed the line first, though maybe in the same frame
 				return false;
 		}
 		return true;
