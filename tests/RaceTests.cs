@@ -31,6 +31,17 @@ public class RaceTests
 		Assert.Equal(S.waitingStart, Gm.GetCurrentState());
 	}
 
+	static void Pass(RoarCar car, params GameObject[] gates)	// Into each gate for a frame, then out of it
+	{
+		foreach (GameObject gate in gates)
+		{
+			car.transform.position = gate.transform.position;
+			Engine.Step();
+			car.transform.position = Vector3.zero;
+			Engine.Step();
+		}
+	}
+
 	static void Angle(float expected, float actual, float within = 1f)
 	{
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(expected, actual)) <= within, expected + " != " + actual);
@@ -190,23 +201,13 @@ public class RaceTests
 		Start();
 		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
 		RoadDefinition road = RoadDefinition.instance;
-		Action<GameObject[]> pass = gates =>
-		{
-			foreach (GameObject gate in gates)
-			{
-				Me.transform.position = gate.transform.position;
-				Engine.Step();
-				Me.transform.position = Vector3.zero;
-				Engine.Step();
-			}
-		};
 		Host.Wait(2.5f);
 		Assert.True(Me.transform.position.x > 3f && 0 == Me.GetLap());
-		pass(new[] { road.secondCheckpoint, road.firstCheckpoint, road.finishLine, road.firstCheckpoint, road.finishLine });
+		Pass(Me, road.secondCheckpoint, road.firstCheckpoint, road.finishLine, road.firstCheckpoint, road.finishLine);
 		Assert.Equal(0, Me.GetLap());
-		pass(new[] { road.secondCheckpoint, road.finishLine });
+		Pass(Me, road.secondCheckpoint, road.finishLine);
 		Assert.Equal(1, Me.GetLap());
-		pass(new[] { road.secondCheckpoint, road.finishLine });
+		Pass(Me, road.secondCheckpoint, road.finishLine);
 		Assert.Equal(1, Me.GetLap());
 	}
 
@@ -314,13 +315,7 @@ public class RaceTests
 		foreach (RoarCar car in new[] { Me, ai })
 		{
 			Evp(car).enabled = false;
-			foreach (GameObject gate in new[] { road.firstCheckpoint, road.secondCheckpoint })
-			{
-				car.transform.position = gate.transform.position;
-				Engine.Step();
-				car.transform.position = Vector3.zero;
-				Engine.Step();
-			}
+			Pass(car, road.firstCheckpoint, road.secondCheckpoint);
 		}
 		float line = road.finishLine.transform.position.x - 1f - 2.1f;	// The line's near side, less half a car
 		Me.transform.position = new Vector3(line - 0.2f, 0.1f, road.finishLine.transform.position.z - 1.5f);
@@ -330,9 +325,10 @@ public class RaceTests
 			car.transform.rotation = Quaternion.Euler(0, 90, 0);
 			car.GetComponent<Rigidbody>().velocity = new Vector3(20f, 0, 0);	// 0.4 m a physics step: the player's first step, the AI's second
 		}
+		float frame = Engine.frameDeltaTime;
 		Engine.frameDeltaTime = 0.04f;	// One frame of two physics steps
 		Engine.Step();
-		Engine.frameDeltaTime = 1f / 30f;
+		Engine.frameDeltaTime = frame;
 		Assert.Equal(new[] { 1, 1 }, new[] { Me.GetLap(), ai.GetLap() });
 		Assert.True(Me.GetRaceTime() < ai.GetRaceTime());
 		Assert.Equal(new object[] { S.waitingForPlayers, 1250, 1 }, new object[] { Gm.GetCurrentState(), Registry.money, Registry.chapterIndex });
