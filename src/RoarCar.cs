@@ -698,7 +698,7 @@ public class RoarCar : MonoBehaviour
 
             if (hasHit)    // Find the road's surface
             {
-                transform.position += new UnityEngine.Vector3(0, hit.point.y + 0.1f, 0);
+                transform.position = new UnityEngine.Vector3(transform.position.x, hit.point.y + 0.1f, transform.position.z);
             }
             else
             {

@@ -42,6 +42,10 @@ public class MultiplayerTests
 		Transform map = Object.FindObjectOfType<MapView>().transform;
 		int blimps = map.childCount;
 		Vector3 grid = net.transform.position;
+		뉦 second = new 뉦("second", false);	// A second opponent, with its own car, who sends nothing
+		NetworkUtils.Instance().눟().Add(second);
+		second.눳(CarRepository.getInstance().CreateNetCarByName(Registry.carName));
+		Vector3 parked = second.눳().transform.position;
 
 		Host.Auto(true);
 		Host.Wait(8f);
@@ -49,6 +53,7 @@ public class MultiplayerTests
 		Assert.Equal(blimps + 1, map.childCount);
 		Assert.True(Vector3.Distance(grid, net.transform.position) > 50f);
 		Assert.True(Vector3.Distance(game.currentPlayer.transform.position, net.transform.position) < 10f);
+		Assert.Equal(parked, second.눳().transform.position);
 		Assert.Equal("Rival", net.GetComponent<RemoteCar>().playerName.text);
 
 		float sent = 0f;

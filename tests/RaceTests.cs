@@ -14,7 +14,7 @@ public class RaceTests
 	static RoarCar Me { get { return Gm.currentPlayer; } }
 	static List<RoarCar> Ais { get { return Gm.GetCars().Where(c => c != Me && null != c.GetComponent<CarAI>()).ToList(); } }
 	static List<Vector3> Road { get { return RoadDefinition.instance.waypoints; } }
-	static readonly Vector3 Up = new Vector3(0, 0.1f, 0);
+	static Vector3 OnRoad(Vector3 w) { return new Vector3(w.x, 0.1f, w.z); }	// 0.1 m above the ground's surface at y = 0
 	static EVP.VehicleController Evp(RoarCar car) { return car.GetComponent<EVP.VehicleController>(); }
 
 	static bool Until(Func<bool> done, float seconds)
@@ -142,6 +142,8 @@ public class RaceTests
 	{
 		Game.NewGarage();
 		Start();
+		for (int w = 0; w < Road.Count; w++)
+			Road[w] += Vector3.up;	// Waypoints 1 m above the road: a car put back on one lands on the road
 		Evp(Me).enabled = false;
 		Vector3 grid = Me.transform.position;
 		int i = RoadDefinition.GetNearestVectorIndex(Road, grid, 1000f);
@@ -149,7 +151,7 @@ public class RaceTests
 		float start = Time.time;
 		Assert.True(Until(() => Vector3.Distance(grid, Me.transform.position) > 0.01f, 3f));
 		Assert.InRange(Time.time - start, 1.9f, 2.2f);
-		Near(Road[i] + Up, Me.transform.position, 0.01f);
+		Near(OnRoad(Road[i]), Me.transform.position, 0.01f);
 		Assert.True(Vector3.Angle(Me.transform.forward, Road[(i + 1) % Road.Count] - Road[i]) < 1f);
 
 		RoarCar lost = Ais[0];
@@ -161,7 +163,7 @@ public class RaceTests
 		Assert.InRange(lost.GetSpeed(), 20f, 35.5f);
 		Assert.True(Until(() => lost.transform.position.x < 300f, 12f));
 		Assert.InRange(Time.time - start, 8f, 10.1f);
-		Assert.Contains(Road, w => Vector3.Distance(w + Up, lost.transform.position) < 0.01f);
+		Assert.Contains(Road, w => Vector3.Distance(OnRoad(w), lost.transform.position) < 0.01f);
 		Host.Wait(5f);
 		Assert.True(lost.GetSpeed() > 20f);
 	}

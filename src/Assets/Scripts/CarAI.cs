@@ -126,7 +126,7 @@ public class CarAI : MonoBehaviour
             bool raycastResult = Physics.Raycast(transform.position + new Vector3(0, 10, 0), Vector3.down, out hit, 50.0f, 1024);
             if (raycastResult)
             {
-                transform.position += new Vector3(0, hit.point.y + 0.1f, 0);
+                transform.position = new Vector3(transform.position.x, hit.point.y + 0.1f, transform.position.z);
             }
             else
             {

@@ -90,6 +90,9 @@ public class RtmPlayerSync : MonoBehaviour
 	{
 		if (this == null || !(message is 뉒.뉐))
 			return;
+		뉒.뉦 participant = NetworkUtils.Instance().뉳(sender);
+		if (null == participant || participant.눳() != GetComponent<NetEntity>())
+			return;	// Another participant's car
 		뉒.뉐 state = (뉒.뉐)message;
 		targetPosition = new Vector3(state.positionX, state.positionY, state.positionZ);
 		targetRotation = Quaternion.Euler(state.rotationX, state.rotationY, state.rotationZ);
