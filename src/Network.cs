@@ -2,24 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-namespace 뉒
+namespace Net
 {
-    public delegate void 눢(bool success);  // Room connected (or failed)
+    public delegate void AuthCallback(bool success);  // Room connected (or failed)
 
-    public delegate void 눀(bool success, string senderId, 뉯 message);    // A message from a participant
+    public delegate void ReceiveCallback(bool success, string senderId, Message message);    // A message from a participant
 
-    public interface 뉄   // Game services: sign-in, leaderboards, achievements and real-time rooms
+    public interface INetInterface   // Game services: sign-in, leaderboards, achievements and real-time rooms
     {
         event Action<bool> OnMultiplayerStateChanged;   // true: a room is open, false: the request failed or was cancelled
-        void 눊();                                      // Activate
-        void 뉒(눢 onAuth);                             // Add a room connected callback
-        void 뉒(눀 onReceive);                          // Add a receive callback
-        뉦 뉈();                                         // You
-        List<뉦> 눟();                                   // The room's participants
-        void 뉒(bool reliable, 뉯 message, byte uin);   // Send to the others
-        뉦 뉳(string participantId);                    // A participant by id, null when not in the room
-        void 뉒(uint variant);                          // Quick game
-        void 눂(uint variant);                          // Invite a friend
+        void Activate();
+        void AddAuthCallback(AuthCallback onAuth);              // A room connected callback
+        void AddReceiveCallback(ReceiveCallback onReceive);
+        Participant GetSelf();
+        List<Participant> GetParticipants();                    // The room's participants
+        void SendMessage(bool reliable, Message message, byte uin);     // Send to the others
+        Participant GetParticipant(string participantId);       // null when not in the room
+        void CreateQuickGame(uint variant);
+        void InviteFriend(uint variant);
         void SignIn();
         void SignOut();
         bool Connected();
@@ -28,67 +28,67 @@ namespace 뉒
         void CancelRequest();
     }
 
-    public class 뉦    // A room participant
+    public class Participant    // A room participant
     {
         public readonly string id;
         private readonly bool self;
         private NetEntity car;
 
-        public 뉦(string id, bool self)
+        public Participant(string id, bool self)
         {
             this.id = id;
             this.self = self;
         }
 
-        public bool 뉳()    // Is it you
+        public bool IsSelf()    // Is it you
         {
             return self;
         }
 
-        public NetEntity 눳()  // Its car
+        public NetEntity GetCar()  // Its car
         {
             return car;
         }
 
-        public void 눳(NetEntity car)
+        public void SetCar(NetEntity car)
         {
             this.car = car;
         }
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public abstract class 뉯  // Message base: the type id
+    public abstract class Message  // Message base: the type id
     {
-        public abstract byte 뉒();
+        public abstract byte GetTypeId();
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class 뇹 : 뉯  // Game over
+    public class GameOverMessage : Message  // Game over
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string avp = "";
-        public int 눂;
+        public string carName = "";
+        public int value;
 
-        public override byte 뉒()
+        public override byte GetTypeId()
         {
             return 1;
         }
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class 눽 : 뉯  // Ready (avr 1) or race time (avr 2, float bits)
+    public class ReadyMessage : Message  // Ready (kind 1) or race time (kind 2, float bits)
     {
-        public int avr;
-        public int 눂;
+        public int kind;
+        public int value;
 
-        public override byte 뉒()
+        public override byte GetTypeId()
         {
             return 2;
         }
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class 뉐 : 뉯  // A car's state
+    public class CarStateMessage : Message  // A car's state
     {
         public float positionX;
         public float positionY;
@@ -100,19 +100,19 @@ namespace 뉒
         public float steer;         // Front wheel angle, degrees
         public int flags;           // Bits of RtmPlayerSync.NetworkFlags
 
-        public override byte 뉒()
+        public override byte GetTypeId()
         {
             return 3;
         }
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class 눴 : 뉯  // Login: the player's name
+    public class LoginMessage : Message  // Login: the player's name
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string avw = "";
+        public string playerName = "";
 
-        public override byte 뉒()
+        public override byte GetTypeId()
         {
             return 4;
         }

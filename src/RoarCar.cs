@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using 뉒;
 
 public class RoarCar : MonoBehaviour
 {

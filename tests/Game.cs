@@ -44,7 +44,7 @@ public static class Game
 	public static void Load(string scene)
 	{
 		GameManager.SetGameMode(GameManager.EnGameModeType.MainMenu);
-		NetworkUtils.뉒();
+		NetworkUtils.Initialize();
 		Engine.LoadScene(scene);
 		Host.Wait(1f);
 	}

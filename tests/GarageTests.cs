@@ -215,7 +215,7 @@ public class GarageTests
 	[Fact]
 	public void GameServicesSignInOutAndShowBoards()
 	{
-		NetworkUtils.뉒();
+		NetworkUtils.Initialize();
 		NetworkUtils.Instance().SignOut();
 		Game.NewGarage();
 		Assert.Equal("SignOut", Game.Gui.m_spriteGoogleButton.spriteName);

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
-using 뉒;
+using Net;
 using Object = UnityEngine.Object;
 using EState = GameManager.EState;
 
@@ -33,19 +33,19 @@ public class MultiplayerTests
 		Request("m_spriteMultiQuick", "Searching for an opponent...");
 		GameManager game = RaceScene();
 		Assert.Equal(EState.waitingStart, game.GetCurrentState());
-		Assert.True(NetworkUtils.뉣() && NetworkUtils.눪());
-		Assert.False(NetworkUtils.눤());
-		Assert.Equal(0f, NetworkUtils.뇷());
+		Assert.True(NetworkUtils.IsReady() && NetworkUtils.IsOpponentReady());
+		Assert.False(NetworkUtils.IsOpponentGameOver());
+		Assert.Equal(0f, NetworkUtils.GetOpponentTime());
 		NetEntity net = Object.FindObjectOfType<NetEntity>();
-		Assert.Same(net, NetworkUtils.눳().눳());
-		Assert.False(NetworkUtils.눳().뉳());
+		Assert.Same(net, NetworkUtils.GetOpponent().GetCar());
+		Assert.False(NetworkUtils.GetOpponent().IsSelf());
 		Transform map = Object.FindObjectOfType<MapView>().transform;
 		int blimps = map.childCount;
 		Vector3 grid = net.transform.position;
-		뉦 second = new 뉦("second", false);	// A second opponent, with its own car, who sends nothing
-		NetworkUtils.Instance().눟().Add(second);
-		second.눳(CarRepository.getInstance().CreateNetCarByName(Registry.carName));
-		Vector3 parked = second.눳().transform.position;
+		Participant second = new Participant("second", false);	// A second opponent, with its own car, who sends nothing
+		NetworkUtils.Instance().GetParticipants().Add(second);
+		second.SetCar(CarRepository.getInstance().CreateNetCarByName(Registry.carName));
+		Vector3 parked = second.GetCar().transform.position;
 
 		Host.Auto(true);
 		Host.Wait(8f);
@@ -53,7 +53,7 @@ public class MultiplayerTests
 		Assert.Equal(blimps + 1, map.childCount);
 		Assert.True(Vector3.Distance(grid, net.transform.position) > 50f);
 		Assert.True(Vector3.Distance(game.currentPlayer.transform.position, net.transform.position) < 10f);
-		Assert.Equal(parked, second.눳().transform.position);
+		Assert.Equal(parked, second.GetCar().transform.position);
 		Assert.Equal("Rival", net.GetComponent<RemoteCar>().playerName.text);
 
 		float sent = 0f;
@@ -61,9 +61,9 @@ public class MultiplayerTests
 		for (int i = 0; i < 120 && game.GetCurrentState() == EState.InRace; i++)
 			Host.Wait(1f);
 		Assert.True(sent > 20f);
-		Assert.Equal(sent, NetworkUtils.뇷());
-		Assert.True(NetworkUtils.눤());
-		Assert.Equal("G6", NetworkUtils.뉧());
+		Assert.Equal(sent, NetworkUtils.GetOpponentTime());
+		Assert.True(NetworkUtils.IsOpponentGameOver());
+		Assert.Equal("G6", NetworkUtils.GetGameOverKey());
 	}
 
 	[Fact]
@@ -74,7 +74,7 @@ public class MultiplayerTests
 		GameManager game = RaceScene();
 		Host.Wait(4f);
 		Assert.Equal(EState.InRace, game.GetCurrentState());
-		Assert.NotNull(NetworkUtils.눳().눳());
+		Assert.NotNull(NetworkUtils.GetOpponent().GetCar());
 	}
 
 	[Fact]
@@ -101,8 +101,8 @@ public class MultiplayerTests
 		GameManager game = RaceScene();
 		List<EState> states = new List<EState>();
 		game.gameEvent += () => states.Add(game.GetCurrentState());
-		Assert.True(NetworkUtils.뉣());
-		Assert.False(NetworkUtils.눪());
+		Assert.True(NetworkUtils.IsReady());
+		Assert.False(NetworkUtils.IsOpponentReady());
 		Host.Wait(10f);
 		Assert.DoesNotContain(EState.InRace, states);
 		Assert.NotNull(Game.Gui);
@@ -112,16 +112,16 @@ public class MultiplayerTests
 	[Fact]
 	public void MessageSerializerRoundTripsEachMessageAndRefusesUnknownOrShortStreams()
 	{
-		뉯[] messages = {
-			new 뇹 { avp = "G6", 눂 = 1 },
-			new 눽 { avr = 2, 눂 = BitConverter.SingleToInt32Bits(51.25f) },
-			new 뉐 { positionX = 1.5f, positionY = -2f, positionZ = 30.25f, rotationX = 3f, rotationY = 270f, rotationZ = -1f, speed = 33f, steer = -12f, flags = 3 },
-			new 눴 { avw = "Rival" } };
-		foreach (뉯 message in messages)
+		Message[] messages = {
+			new GameOverMessage { carName = "G6", value = 1 },
+			new ReadyMessage { kind = 2, value = BitConverter.SingleToInt32Bits(51.25f) },
+			new CarStateMessage { positionX = 1.5f, positionY = -2f, positionZ = 30.25f, rotationX = 3f, rotationY = 270f, rotationZ = -1f, speed = 33f, steer = -12f, flags = 3 },
+			new LoginMessage { playerName = "Rival" } };
+		foreach (Message message in messages)
 		{
 			byte uin = 0;
 			byte[] bytes = MessageSerializer.Serialize(message, 7);
-			뉯 back = MessageSerializer.Deserialize(bytes, ref uin);
+			Message back = MessageSerializer.Deserialize(bytes, ref uin);
 			Assert.Equal(7, uin);
 			Assert.IsType(message.GetType(), back);
 			foreach (FieldInfo field in message.GetType().GetFields())

@@ -1,5 +1,5 @@
 // Stand-in for Google Play Games services (sign-in, leaderboards, achievements, real-time multiplayer rooms)
-// behind the project's 뉒.뉄 interface. A quick game opens a room after 2 s, an invitation after 3 s (simulated time);
+// behind the project's Net.INetInterface. A quick game opens a room after 2 s, an invitation after 3 s (simulated time);
 // the room holds you ("me") and one opponent ("opponent"), and every message sent is serialized, read back
 // and delivered to the receive callbacks as coming from the opponent (a loop-back room).
 using System;
@@ -7,9 +7,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace 뉒
+namespace Net
 {
-	public class 뉌 : 뉄
+	public class PlayGamesNetInterface : INetInterface
 	{
 		public event Action<bool> OnMultiplayerStateChanged;
 
@@ -18,59 +18,59 @@ namespace 뉒
 		private bool connected;
 		private bool roomOpen;
 		private int request;	// Counts requests; a pending request is dropped when it changes
-		private readonly 뉦 self = new 뉦("me", true);
-		private readonly List<뉦> participants = new List<뉦>();
-		private readonly List<눢> authCallbacks = new List<눢>();
-		private readonly List<눀> receiveCallbacks = new List<눀>();
+		private readonly Participant self = new Participant("me", true);
+		private readonly List<Participant> participants = new List<Participant>();
+		private readonly List<AuthCallback> authCallbacks = new List<AuthCallback>();
+		private readonly List<ReceiveCallback> receiveCallbacks = new List<ReceiveCallback>();
 		private PlayGamesRunner runner;
 
-		public void 눊()
+		public void Activate()
 		{
 			Debug.Log("[PlayGames] activated");
 		}
 
-		public void 뉒(눢 onAuth)
+		public void AddAuthCallback(AuthCallback onAuth)
 		{
 			authCallbacks.Add(onAuth);
 		}
 
-		public void 뉒(눀 onReceive)
+		public void AddReceiveCallback(ReceiveCallback onReceive)
 		{
 			receiveCallbacks.Add(onReceive);
 		}
 
-		public 뉦 뉈()
+		public Participant GetSelf()
 		{
 			return self;
 		}
 
-		public List<뉦> 눟()
+		public List<Participant> GetParticipants()
 		{
 			return participants;
 		}
 
-		public 뉦 뉳(string participantId)
+		public Participant GetParticipant(string participantId)
 		{
 			return participants.Find(p => p.id == participantId);
 		}
 
-		public void 뉒(bool reliable, 뉯 message, byte uin)
+		public void SendMessage(bool reliable, Message message, byte uin)
 		{
 			if (!roomOpen || message == null)
 				return;
 			byte[] bytes = MessageSerializer.Serialize(message, uin);
 			byte readUin = 0;
-			뉯 received = MessageSerializer.Deserialize(bytes, ref readUin);
-			foreach (눀 callback in receiveCallbacks.ToArray())
+			Message received = MessageSerializer.Deserialize(bytes, ref readUin);
+			foreach (ReceiveCallback callback in receiveCallbacks.ToArray())
 				callback(true, "opponent", received);
 		}
 
-		public void 뉒(uint variant)
+		public void CreateQuickGame(uint variant)
 		{
 			StartRequest("quick game", variant, kQuickGameWait);
 		}
 
-		public void 눂(uint variant)
+		public void InviteFriend(uint variant)
 		{
 			StartRequest("invitation", variant, kInvitationWait);
 		}
@@ -131,10 +131,10 @@ namespace 뉒
 			if (id != request)
 				yield break;
 			participants.Add(self);
-			participants.Add(new 뉦("opponent", false));
+			participants.Add(new Participant("opponent", false));
 			roomOpen = true;
 			Debug.Log("[PlayGames] room open: me and opponent");
-			foreach (눢 callback in authCallbacks.ToArray())
+			foreach (AuthCallback callback in authCallbacks.ToArray())
 				callback(true);
 			if (OnMultiplayerStateChanged != null)
 				OnMultiplayerStateChanged(true);

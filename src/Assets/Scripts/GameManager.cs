@@ -101,17 +101,17 @@ public class GameManager : MonoBehaviour
 
 		if (mode == EnGameModeType.Multiplayer)
 		{
-			NetworkUtils.뉖();
-			NetworkUtils.눊();
+			NetworkUtils.Reset();
+			NetworkUtils.SendReady();
 			currentPlayer.gameObject.AddComponent<RtmPlayerSync>();
 			NetEntity opponentCar = repository.CreateNetCarByName(Registry.carName);
 			if (null != opponentCar)
 			{
 				opponentCar.transform.position = gridPositions[grid].position;
 				opponentCar.transform.rotation = gridPositions[grid].rotation;
-				if (null != NetworkUtils.눳())
+				if (null != NetworkUtils.GetOpponent())
 				{
-					NetworkUtils.눳().눳(opponentCar);
+					NetworkUtils.GetOpponent().SetCar(opponentCar);
 				}
 			}
 		}
@@ -153,9 +153,9 @@ public class GameManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(startDelay);
 
-		while (mode == EnGameModeType.Multiplayer && !NetworkUtils.눪())
+		while (mode == EnGameModeType.Multiplayer && !NetworkUtils.IsOpponentReady())
 		{
-			if (NetworkUtils.Instance().눟().Count < 2)	// The room closed before the opponent was ready: back to the garage
+			if (NetworkUtils.Instance().GetParticipants().Count < 2)	// The room closed before the opponent was ready: back to the garage
 			{
 				StartCoroutine(ReturnToGarage());
 				yield break;
@@ -198,8 +198,8 @@ public class GameManager : MonoBehaviour
 
 		if (mode == EnGameModeType.Multiplayer)
 		{
-			NetworkUtils.눨();
-			NetworkUtils.눿();
+			NetworkUtils.SendTime();
+			NetworkUtils.SendGameOver();
 		}
 
 		Registry.Save();

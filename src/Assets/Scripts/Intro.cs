@@ -11,7 +11,7 @@ public class Intro : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		NetworkUtils.뉒();
+		NetworkUtils.Initialize();
 
 		loadOperation = Application.LoadLevelAsync("t1");
 

@@ -105,13 +105,13 @@ public class MapView : MonoBehaviour
 		if(GameManager.getInstance().GetCurrentState() != GameManager.EState.InRace)
 			return;
 
-		if(NetworkUtils.눳() == null)
+		if(NetworkUtils.GetOpponent() == null)
 			return;
 
-		if(null == NetworkUtils.눳().눳())
+		if(null == NetworkUtils.GetOpponent().GetCar())
 			return;
 
 		GameObject mapBlimp = MakeBlimp();
-		blimps.Add(NetworkUtils.눳().눳().gameObject, mapBlimp.transform);
+		blimps.Add(NetworkUtils.GetOpponent().GetCar().gameObject, mapBlimp.transform);
 	}
 }

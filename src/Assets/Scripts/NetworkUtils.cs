@@ -1,30 +1,31 @@
 using UnityEngine;
 using System;
+using Net;
 
 public static class NetworkUtils
 {
-    private static 뉒.뉄 netInterface;
-    private static 뉒.뉦 self;
-    private static 뉒.뉦 opponent;
+    private static INetInterface netInterface;
+    private static Participant self;
+    private static Participant opponent;
     private static string gameOverKey;
     private static string loginId;
     private static bool ready;
     private static bool opponentReady;
     private static bool opponentGameOver;
     private static float opponentTime;
-    private static fh requestType;
+    private static RequestType requestType;
     private static uint requestId;
 
-    public static void 뉒()
+    public static void Initialize()
     {
         if (netInterface != null)
             return;
-        netInterface = new 뉒.뉌();
+        netInterface = new PlayGamesNetInterface();
         if (netInterface != null)
         {
-            netInterface.눊();
-            netInterface.뉒(new 뉒.눢(OnAuth));
-            netInterface.뉒(new 뉒.눀(OnReceive));
+            netInterface.Activate();
+            netInterface.AddAuthCallback(new AuthCallback(OnAuth));
+            netInterface.AddReceiveCallback(new ReceiveCallback(OnReceive));
         }
     }
 
@@ -32,45 +33,45 @@ public static class NetworkUtils
     {
         if (success)
         {
-            SetSelf(netInterface.뉈());
-            if (netInterface.눟().Count >= 2)
+            SetSelf(netInterface.GetSelf());
+            if (netInterface.GetParticipants().Count >= 2)
             {
-                if (!netInterface.눟()[0].뉳())
+                if (!netInterface.GetParticipants()[0].IsSelf())
                 {
-                    SetOpponent(netInterface.눟()[0]);
+                    SetOpponent(netInterface.GetParticipants()[0]);
                 }
-                else if (!netInterface.눟()[1].뉳())
+                else if (!netInterface.GetParticipants()[1].IsSelf())
                 {
-                    SetOpponent(netInterface.눟()[1]);
+                    SetOpponent(netInterface.GetParticipants()[1]);
                 }
             }
-            뉒.눴 loginMessage = new 뉒.눴();
-            loginMessage.avw = Registry.playerName;
-            netInterface.뉒(true, loginMessage, byte.MaxValue);
+            LoginMessage loginMessage = new LoginMessage();
+            loginMessage.playerName = Registry.playerName;
+            netInterface.SendMessage(true, loginMessage, byte.MaxValue);
         }
     }
 
-    public static 뉒.뉄 Instance()
+    public static INetInterface Instance()
     {
         return netInterface;
     }
 
-    private static void SetSelf(뉒.뉦 value)
+    private static void SetSelf(Participant value)
     {
         self = value;
     }
 
-    public static 뉒.뉦 뉳()
+    public static Participant GetSelf()
     {
         return self;
     }
 
-    private static void SetOpponent(뉒.뉦 value)
+    private static void SetOpponent(Participant value)
     {
         opponent = value;
     }
 
-    public static 뉒.뉦 눳()
+    public static Participant GetOpponent()
     {
         return opponent;
     }
@@ -80,7 +81,7 @@ public static class NetworkUtils
         gameOverKey = value;
     }
 
-    public static string 뉧()
+    public static string GetGameOverKey()
     {
         return gameOverKey;
     }
@@ -100,7 +101,7 @@ public static class NetworkUtils
         ready = value;
     }
 
-    public static bool 뉣()
+    public static bool IsReady()
     {
         return ready;
     }
@@ -110,7 +111,7 @@ public static class NetworkUtils
         opponentReady = value;
     }
 
-    public static bool 눪()
+    public static bool IsOpponentReady()
     {
         return opponentReady;
     }
@@ -120,7 +121,7 @@ public static class NetworkUtils
         opponentGameOver = value;
     }
 
-    public static bool 눤()
+    public static bool IsOpponentGameOver()
     {
         return opponentGameOver;
     }
@@ -130,66 +131,64 @@ public static class NetworkUtils
         opponentTime = value;
     }
 
-    public static float 뇷()
+    public static float GetOpponentTime()
     {
         return opponentTime;
     }
 
-    public static void 뉒(fh value)
+    public static void SetRequestType(RequestType value)
     {
         requestType = value;
     }
 
-    public static fh 뉡()
+    public static RequestType GetRequestType()
     {
         return requestType;
     }
 
-    public static void 뉒(uint value)
+    public static void SetRequestId(uint value)
     {
         requestId = value;
     }
 
-    public static uint 뇾()
+    public static uint GetRequestId()
     {
         return requestId;
     }
 
-    public static void 눊()
+    public static void SendReady()
     {
         if (Instance() == null)
             return;
         SetReady(true);
-        뉒.눽 readyMessage = new 뉒.눽();
-        readyMessage.avr = 1;
-        readyMessage.눂 = 1;
-        Instance().뉒(true, readyMessage, byte.MaxValue);
+        ReadyMessage readyMessage = new ReadyMessage();
+        readyMessage.kind = 1;
+        readyMessage.value = 1;
+        Instance().SendMessage(true, readyMessage, byte.MaxValue);
     }
 
-    public static void 눨()
+    public static void SendTime()
     {
         if (Instance() == null)
             return;
-        float f = GameManager.getInstance().GetTimer();
-        byte[] bytes = BitConverter.GetBytes(f);
-        int num = BitConverter.ToInt32(bytes, 0);
-        뉒.눽 readyMessage = new 뉒.눽();
-        readyMessage.avr = 2;
-        readyMessage.눂 = num;
-        Instance().뉒(true, readyMessage, byte.MaxValue);
+        byte[] bytes = BitConverter.GetBytes(GameManager.getInstance().GetTimer());
+        ReadyMessage readyMessage = new ReadyMessage();
+        readyMessage.kind = 2;
+        readyMessage.value = BitConverter.ToInt32(bytes, 0);
+        Instance().SendMessage(true, readyMessage, byte.MaxValue);
     }
 
-    public static void 눿()
+    public static void SendGameOver()
     {
         if (Instance() == null)
             return;
-        뉒.뇹 gameOver = new 뉒.뇹();
-        gameOver.avp = Registry.carName;
-        gameOver.눂 = 1;
-        Instance().뉒(true, gameOver, byte.MaxValue);
+        GameOverMessage gameOver = new GameOverMessage();
+        gameOver.carName = Registry.carName;
+        gameOver.value = 1;
+        Instance().SendMessage(true, gameOver, byte.MaxValue);
     }
 
-    public static void 뉖()
+    public static void Reset()
     {
         SetOpponentGameOver(false);
         SetReady(false);
@@ -201,72 +200,71 @@ public static class NetworkUtils
     {
         if (Instance() == null)
             return;
-        뉒(fh.뉒);
-        Instance().뉒(value);
+        SetRequestType(RequestType.QuickGame);
+        Instance().CreateQuickGame(value);
     }
 
     public static void InviteFriend(uint value)
     {
         if (Instance() == null)
             return;
-        뉒(fh.눂);
-        Instance().눂(value);
+        SetRequestType(RequestType.Invitation);
+        Instance().InviteFriend(value);
     }
 
-    private static void OnReceive(bool success, string sender, 뉒.뉯 message)
+    private static void OnReceive(bool success, string sender, Message message)
     {
         if (message == null)
             return;
-        switch ((int)message.뉒())
+        switch (message.GetTypeId())
         {
             case 1:
-                OnGameOver(sender, (뉒.뇹)message);
+                OnGameOver(sender, (GameOverMessage)message);
                 break;
             case 2:
-                OnReady(sender, (뉒.눽)message);
+                OnReady(sender, (ReadyMessage)message);
                 break;
             case 4:
-                OnLogin(sender, (뉒.눴)message);
+                OnLogin(sender, (LoginMessage)message);
                 break;
         }
     }
 
-    private static void OnGameOver(string sender, 뉒.뇹 message)
+    private static void OnGameOver(string sender, GameOverMessage message)
     {
-        뉒.뉦 ior = Instance().뉳(sender);
-        if (ior == null)
+        Participant participant = Instance().GetParticipant(sender);
+        if (participant == null)
             return;
-        SetOpponentGameOver(1 == message.눂);
-        SetGameOverKey(message.avp);
+        SetOpponentGameOver(1 == message.value);
+        SetGameOverKey(message.carName);
     }
 
-    private static void OnReady(string sender, 뉒.눽 message)
+    private static void OnReady(string sender, ReadyMessage message)
     {
-        뉒.뉦 ior = Instance().뉳(sender);
-        if (ior == null)
+        Participant participant = Instance().GetParticipant(sender);
+        if (participant == null)
             return;
-        if (message.avr == 1)
+        if (message.kind == 1)
         {
-            SetOpponentReady(1 == message.눂);
+            SetOpponentReady(1 == message.value);
         }
         else
         {
-            if (message.avr != 2)
+            if (message.kind != 2)
                 return;
-            int num = (int)message.눂;
-            byte[] bytes = BitConverter.GetBytes(num);
+            byte[] bytes = BitConverter.GetBytes(message.value);
             SetOpponentTime(BitConverter.ToSingle(bytes, 0));
         }
     }
 
-    private static void OnLogin(string sender, 뉒.눴 message)
+    private static void OnLogin(string sender, LoginMessage message)
     {
-        SetLoginId(message.avw);
+        SetLoginId(message.playerName);
     }
 
-    public enum fh
+    public enum RequestType
     {
-        뉒 = 0,
-        눂 = 1,
+        QuickGame = 0,
+        Invitation = 1,
     }
 }

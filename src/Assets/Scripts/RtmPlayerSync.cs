@@ -1,4 +1,5 @@
 using UnityEngine;
+using Net;
 
 public class RtmPlayerSync : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class RtmPlayerSync : MonoBehaviour
 		}
 		else if (null != NetworkUtils.Instance())
 		{
-			NetworkUtils.Instance().뉒(new 뉒.눀(OnReceive));	// The opponent's car: follows the received state
+			NetworkUtils.Instance().AddReceiveCallback(new ReceiveCallback(OnReceive));	// The opponent's car: follows the received state
 		}
 	}
 
@@ -68,7 +69,7 @@ public class RtmPlayerSync : MonoBehaviour
 		if (Time.time - lastCollisionTime < collisionFlagTime)
 			flags |= 1 << (int)NetworkFlags.Collision;
 
-		뉒.뉐 message = new 뉒.뉐();
+		CarStateMessage message = new CarStateMessage();
 		message.positionX = transform.position.x;
 		message.positionY = transform.position.y;
 		message.positionZ = transform.position.z;
@@ -78,7 +79,7 @@ public class RtmPlayerSync : MonoBehaviour
 		message.speed = car.GetForwardSpeed();
 		message.steer = steer;
 		message.flags = flags;
-		NetworkUtils.Instance().뉒(false, message, byte.MaxValue);
+		NetworkUtils.Instance().SendMessage(false, message, byte.MaxValue);
 	}
 
 	void OnCollisionEnter(Collision collision)
@@ -86,14 +87,14 @@ public class RtmPlayerSync : MonoBehaviour
 		lastCollisionTime = Time.time;
 	}
 
-	void OnReceive(bool success, string sender, 뉒.뉯 message)
+	void OnReceive(bool success, string sender, Message message)
 	{
-		if (this == null || !(message is 뉒.뉐))
+		if (this == null || !(message is CarStateMessage))
 			return;
-		뉒.뉦 participant = NetworkUtils.Instance().뉳(sender);
-		if (null == participant || participant.눳() != GetComponent<NetEntity>())
+		Participant participant = NetworkUtils.Instance().GetParticipant(sender);
+		if (null == participant || participant.GetCar() != GetComponent<NetEntity>())
 			return;	// Another participant's car
-		뉒.뉐 state = (뉒.뉐)message;
+		CarStateMessage state = (CarStateMessage)message;
 		targetPosition = new Vector3(state.positionX, state.positionY, state.positionZ);
 		targetRotation = Quaternion.Euler(state.rotationX, state.rotationY, state.rotationZ);
 		steer = state.steer;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices; 
 
-namespace 뉒
+namespace Net
 {
     public class MessageSerializer
     {
@@ -11,24 +11,24 @@ namespace 뉒
         static MessageSerializer()
         {
             messageTypes = new Dictionary<byte, Type>();
-            RegisterMessage<뇹>();
-            RegisterMessage<눽>();
-            RegisterMessage<뉐>();
-            RegisterMessage<눴>();
+            RegisterMessage<GameOverMessage>();
+            RegisterMessage<ReadyMessage>();
+            RegisterMessage<CarStateMessage>();
+            RegisterMessage<LoginMessage>();
         }
 
-        private static void RegisterMessage<T>() where T: 뉯, new()
+        private static void RegisterMessage<T>() where T: Message, new()
         {
             var temp = new T();
-            messageTypes.Add(temp.뉒(), temp.GetType());
+            messageTypes.Add(temp.GetTypeId(), temp.GetType());
         }
 
-        public static byte[] Serialize(뉯 message, byte uin)  // Type id and uin followed by the message's bytes
+        public static byte[] Serialize(Message message, byte uin)  // Type id and uin followed by the message's bytes
         {
             object obj = message;
             int length = Marshal.SizeOf(obj);
             var serializedStream = new byte[length + 2];
-            serializedStream[0] = message.뉒();
+            serializedStream[0] = message.GetTypeId();
             serializedStream[1] = uin;
 
             IntPtr bi = Marshal.AllocHGlobal(length);
@@ -39,7 +39,7 @@ namespace 뉒
             return serializedStream;
         }
 
-        public static 뉯 Deserialize(byte[] stream, ref byte uin)  // Returns null for an unregistered type id or a stream too short for its message
+        public static Message Deserialize(byte[] stream, ref byte uin)  // Returns null for an unregistered type id or a stream too short for its message
         {
             if (null == stream || stream.Length < 2)
             {
@@ -66,7 +66,7 @@ namespace 뉒
             try
             {
                 Marshal.Copy(stream, 2, bi, length);
-                뉯 message = (뉯)Marshal.PtrToStructure(bi, obj);
+                Message message = (Message)Marshal.PtrToStructure(bi, obj);
                 return message;
             }
             finally
