@@ -225,7 +225,7 @@ public static class Host
 	static string Hud(GameManager game)
 	{
 		RaceStartLights lights = Object.FindObjectOfType<RaceStartLights>();
-		string light = null == lights ? "-" : lights.aoo.activeSelf ? "red" : lights.눂.activeSelf ? "green" : "off";
+		string light = null == lights ? "-" : lights.redLight.activeSelf ? "red" : lights.greenLight.activeSelf ? "green" : "off";
 		MapView map = Object.FindObjectOfType<MapView>();
 		List<string> blimps = new List<string>();
 		if (null != map)
@@ -233,19 +233,19 @@ public static class Host
 			for (int i = 0; i < map.transform.childCount; ++i)
 			{
 				Transform blimp = map.transform.GetChild(i);
-				if (blimp != map.ann.transform)
+				if (blimp != map.blimp.transform)
 					blimps.Add(String.Format("({0:F0}, {1:F0})", blimp.localPosition.x, blimp.localPosition.y));
 			}
 		}
 		string hud = String.Format("  hud: speed needle {0:F0}, rpm needle {1:F0}, start lights {2}, map blimps [{3}], camera at {4}",
-			Signed(game.speedIndicator.anj.localEulerAngles.z), Signed(game.rpmIndicator.anj.localEulerAngles.z), light, String.Join(" ", blimps), Xz(game.carCamera.transform));
+			Signed(game.speedIndicator.needle.localEulerAngles.z), Signed(game.rpmIndicator.needle.localEulerAngles.z), light, String.Join(" ", blimps), Xz(game.carCamera.transform));
 		RoarCar car = game.currentPlayer;
 		if (null != car && null != car.GetComponentInChildren<Hands>())
 		{
 			Hands hands = car.GetComponentInChildren<Hands>();
 			CarG6Behaviour lamps = car.GetComponent<CarG6Behaviour>();
 			hud += String.Format(", wheel {0:F0}, right hand {1:F0}, left hand {2:F0}, brake lights {3}", Signed(car.wheelsRoot.localEulerAngles.z),
-				Signed(hands.뉩.localEulerAngles.x), Signed(hands.amo.localEulerAngles.x), lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity") > 0 ? "on" : "off");
+				Signed(hands.rightHand.localEulerAngles.x), Signed(hands.leftHand.localEulerAngles.x), lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity") > 0 ? "on" : "off");
 		}
 		return hud;
 	}

@@ -106,8 +106,8 @@ public static class Scenes
 	static void BuildIntro()
 	{
 		Intro intro = Add<Intro>("Intro", null);
-		intro.뉒 = Add<UISprite>("LoadingBar", intro.transform);
-		intro.ank = Obj("LoadingIcon", intro.transform);
+		intro.loadingBar = Add<UISprite>("LoadingBar", intro.transform);
+		intro.loadingIcon = Obj("LoadingIcon", intro.transform);
 	}
 
 	static List<Vector3> Loop(float hl, float hw, float r)	// A rounded rectangle, driven anticlockwise from the finish line
@@ -229,10 +229,10 @@ public static class Scenes
 		game.carCamera.distance = 6f;
 		game.carCamera.height = 2f;
 		PositionFixer sky = Add<PositionFixer>("SkyDome", null);	// The sky stays round the camera
-		sky.aom = game.carCamera.transform;
-		sky.뉳 = sky.뉧 = true;
-		sky.aon = false;
-		sky.눂 = true;
+		sky.target = game.carCamera.transform;
+		sky.fixX = sky.fixZ = true;
+		sky.useLocalPosition = false;
+		sky.inLateUpdate = true;
 		Add<RotationFixer>("Compass", game.raceHud.transform).target = game.carCamera.transform;
 	}
 
@@ -350,17 +350,17 @@ public static class Scenes
 		GameObject map = Obj("Map", pivot);
 		map.AddComponent<UITexture>().width = 200;
 		map.GetComponent<UITexture>().height = 200;
-		map.AddComponent<MapView>().ann = Add<UISprite>("Blimp", map.transform);
+		map.AddComponent<MapView>().blimp = Add<UISprite>("Blimp", map.transform);
 
 		RaceStartLights lights = Add<RaceStartLights>("StartLights", hud.transform);
-		lights.aoo = Obj("Red", lights.transform);
-		lights.눂 = Obj("Green", lights.transform);
+		lights.redLight = Obj("Red", lights.transform);
+		lights.greenLight = Obj("Green", lights.transform);
 
 		game.speedIndicator = Add<Indicator>("SpeedIndicator", hud.transform);
-		game.speedIndicator.anj = Obj("Needle", game.speedIndicator.transform).transform;
+		game.speedIndicator.needle = Obj("Needle", game.speedIndicator.transform).transform;
 		game.rpmIndicator = Add<Indicator>("RpmIndicator", hud.transform);
-		game.rpmIndicator.anj = Obj("Needle", game.rpmIndicator.transform).transform;
-		game.rpmIndicator.눂 = 8000f;
+		game.rpmIndicator.needle = Obj("Needle", game.rpmIndicator.transform).transform;
+		game.rpmIndicator.maxMps = 8000f;
 
 		Add<UILabel>("Fps", hud.transform).gameObject.AddComponent<HudFps>();
 		return hud;

@@ -245,12 +245,12 @@ public class RoarCar : MonoBehaviour
     {
         if (null != engineRpmIndicator) // Show the RPM on GUI
         {
-            engineRpmIndicator.뉧 = GetEngineRpm();
+            engineRpmIndicator.mps = GetEngineRpm();
         }
 
         if (null != speedIndicator) // Show the speed on GUI
         {
-            speedIndicator.뉧 = GetSpeedKmh();
+            speedIndicator.mps = GetSpeedKmh();
         }
     }
 

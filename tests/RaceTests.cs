@@ -93,20 +93,20 @@ public class RaceTests
 		Game.NewGarage();
 		Start();
 		RaceStartLights lights = Object.FindObjectOfType<RaceStartLights>();
-		Transform speedNeedle = Gm.speedIndicator.anj, rpmNeedle = Gm.rpmIndicator.anj;
+		Transform speedNeedle = Gm.speedIndicator.needle, rpmNeedle = Gm.rpmIndicator.needle;
 		Hands hands = Me.GetComponentInChildren<Hands>();
 		CarG6Behaviour lamps = Me.GetComponent<CarG6Behaviour>();
 		Func<float> brakeLight = () => lamps.brakeMesh.materials[lamps.materialIndex].GetFloat("_Intensity");
 		Host.Wait(1f);
-		Assert.True(lights.aoo.activeSelf && !lights.눂.activeSelf);
+		Assert.True(lights.redLight.activeSelf && !lights.greenLight.activeSelf);
 		Angle(120f, speedNeedle.localEulerAngles.z);
 		Angle(96f, rpmNeedle.localEulerAngles.z);
 		Assert.Equal("30.00 FPS", Object.FindObjectOfType<HudFps>().GetComponent<UILabel>().text);
 		Until(() => Gm.GetCurrentState() == S.InRace, 3f);
 		Host.Wait(0.1f);
-		Assert.True(!lights.aoo.activeSelf && lights.눂.activeSelf);
+		Assert.True(!lights.redLight.activeSelf && lights.greenLight.activeSelf);
 		Host.Wait(3f);
-		Assert.True(!lights.aoo.activeSelf && !lights.눂.activeSelf);
+		Assert.True(!lights.redLight.activeSelf && !lights.greenLight.activeSelf);
 
 		float kmh = Me.GetSpeedKmh(), rpm = Me.GetEngineRpm();
 		Engine.Step();	// The needles show the car's last frame
@@ -123,12 +123,12 @@ public class RaceTests
 
 		Host.Hold("left", 1f);
 		Angle(70f, Me.wheelsRoot.localEulerAngles.z);
-		Angle(330f, hands.amo.localEulerAngles.x);
-		Angle(0f, hands.뉩.localEulerAngles.x);
+		Angle(330f, hands.leftHand.localEulerAngles.x);
+		Angle(0f, hands.rightHand.localEulerAngles.x);
 		Host.Hold("right", 1f);
 		Angle(290f, Me.wheelsRoot.localEulerAngles.z);
-		Angle(330f, hands.뉩.localEulerAngles.x);
-		Angle(0f, hands.amo.localEulerAngles.x);
+		Angle(330f, hands.rightHand.localEulerAngles.x);
+		Angle(0f, hands.leftHand.localEulerAngles.x);
 
 		Assert.Equal(0f, brakeLight());
 		Host.Hold("brake", 0.5f);

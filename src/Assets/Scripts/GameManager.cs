@@ -65,9 +65,9 @@ public class GameManager : MonoBehaviour
 
 	public static uint GetTrackVariant(string track)	// The road's number in MapInfomation, from 1
 	{
-		if (null == MapInfomation.뉒())
+		if (null == MapInfomation.getInstance())
 			return 0;
-		return (uint)(MapInfomation.뉒().roads.IndexOf(track) + 1);
+		return (uint)(MapInfomation.getInstance().roads.IndexOf(track) + 1);
 	}
 
 	void Awake()

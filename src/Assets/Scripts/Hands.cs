@@ -5,18 +5,18 @@ public class Hands : MonoBehaviour
 {
 	Animator animator;
 
-	public Transform amo;
+	public Transform leftHand;
 	public Transform amp;
 	public Transform 뉳;
 	public Transform 눳;
 	public Transform 뉧;
-	public Transform 뉩;
+	public Transform rightHand;
 	public Transform 뉣;
 	public Transform 눪;
 	public Transform 눤;
 	public Transform 뇷;
-	public Transform 뉡;
-	public Transform 뇾;
+	public Transform leftElbow;
+	public Transform rightElbow;
 
 
     private float steer, rightAngle, leftAngle, spareAngle;
@@ -39,10 +39,10 @@ public class Hands : MonoBehaviour
 	{
 		animator = GetComponent<Animator>();
 
-        rightHandRotation = 뉩.localRotation;
-        rightHandPosition = 뉩.localPosition;
-        leftHandRotation = amo.localRotation;
-        leftHandPosition = amo.localPosition;
+        rightHandRotation = rightHand.localRotation;
+        rightHandPosition = rightHand.localPosition;
+        leftHandRotation = leftHand.localRotation;
+        leftHandPosition = leftHand.localPosition;
         initialRotation3 = 눪.localRotation;
         initialPosition3 = 눪.localPosition;
         initialRotation4 = 뉳.localRotation;
@@ -87,8 +87,8 @@ public class Hands : MonoBehaviour
             rightAngle = 60;
         }
 
-        뉩.localRotation = rightHandRotation * Quaternion.Euler(new Vector3(-rightAngle, 0, rightAngle * 0.5f));
-        뉩.localPosition = rightHandPosition - new Vector3(rightAngle * 0.0013f, 0, 0);
+        rightHand.localRotation = rightHandRotation * Quaternion.Euler(new Vector3(-rightAngle, 0, rightAngle * 0.5f));
+        rightHand.localPosition = rightHandPosition - new Vector3(rightAngle * 0.0013f, 0, 0);
 
 
         leftAngle = steer - 40;
@@ -105,8 +105,8 @@ public class Hands : MonoBehaviour
             leftAngle = 60;
         }
 
-        amo.localRotation = leftHandRotation * Quaternion.Euler(new Vector3(-leftAngle, 0, leftAngle * -0.5f));
-        amo.localPosition = leftHandPosition - new Vector3(leftAngle * -0.0013f, 0, 0);
+        leftHand.localRotation = leftHandRotation * Quaternion.Euler(new Vector3(-leftAngle, 0, leftAngle * -0.5f));
+        leftHand.localPosition = leftHandPosition - new Vector3(leftAngle * -0.0013f, 0, 0);
     }
     void FixedUpdate()
     {
@@ -117,19 +117,19 @@ public class Hands : MonoBehaviour
         animator.SetIKHintPositionWeight(AvatarIKHint.LeftElbow, leftWeight);
         animator.SetIKHintPositionWeight(AvatarIKHint.RightElbow, rightWeight);
 
-        animator.SetIKHintPosition(AvatarIKHint.LeftElbow, 뉡.position);
-        animator.SetIKHintPosition(AvatarIKHint.RightElbow, 뇾.position);
+        animator.SetIKHintPosition(AvatarIKHint.LeftElbow, leftElbow.position);
+        animator.SetIKHintPosition(AvatarIKHint.RightElbow, rightElbow.position);
 
         animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, leftWeight);
         animator.SetIKPositionWeight(AvatarIKGoal.RightHand, rightWeight);
 
-        animator.SetIKPosition(AvatarIKGoal.LeftHand, amo.position);
-        animator.SetIKPosition(AvatarIKGoal.RightHand, 뉩.position);
+        animator.SetIKPosition(AvatarIKGoal.LeftHand, leftHand.position);
+        animator.SetIKPosition(AvatarIKGoal.RightHand, rightHand.position);
 
         animator.SetIKRotationWeight(AvatarIKGoal.LeftHand, leftWeight);
         animator.SetIKRotationWeight(AvatarIKGoal.RightHand, rightWeight);
 
-        animator.SetIKRotation(AvatarIKGoal.LeftHand, amo.rotation);
-        animator.SetIKRotation(AvatarIKGoal.RightHand, 뉩.rotation);
+        animator.SetIKRotation(AvatarIKGoal.LeftHand, leftHand.rotation);
+        animator.SetIKRotation(AvatarIKGoal.RightHand, rightHand.rotation);
     }
 }

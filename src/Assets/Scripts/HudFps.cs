@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class HudFps : MonoBehaviour
 {
-	public float 뉒 = 0.5f;
+	public float updateInterval = 0.5f;
 	private float accumulated;
 	private int frames;
 	private float timeLeft;
@@ -17,7 +17,7 @@ public class HudFps : MonoBehaviour
 			enabled = false;
 			return;
 		}
-		timeLeft = 뉒;
+		timeLeft = updateInterval;
 	}
 
 	void Update()
@@ -30,7 +30,7 @@ public class HudFps : MonoBehaviour
 			float fps = accumulated / frames;
 			string format = System.String.Format("{0:F2} FPS", fps);
 			label.text = format;
-			timeLeft = 뉒;
+			timeLeft = updateInterval;
 			accumulated = 0F;
 			frames = 0;
 		}

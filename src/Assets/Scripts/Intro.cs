@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class Intro : MonoBehaviour
 {
-	public UIWidget 뉒;
-	public GameObject ank;
+	public UIWidget loadingBar;
+	public GameObject loadingIcon;
 
 	float progress;
 	AsyncOperation loadOperation;
@@ -15,7 +15,7 @@ public class Intro : MonoBehaviour
 
 		loadOperation = Application.LoadLevelAsync("t1");
 
-		ank.transform.localPosition = new Vector3(-NGUITools.screenSize.x / 2f, ank.transform.localPosition.y, ank.transform.localPosition.z);
+		loadingIcon.transform.localPosition = new Vector3(-NGUITools.screenSize.x / 2f, loadingIcon.transform.localPosition.y, loadingIcon.transform.localPosition.z);
 
 		if(!Registry.firstLaunch)
 		{
@@ -31,8 +31,8 @@ public class Intro : MonoBehaviour
 			float lw = 1280;
 			progress = loadOperation.progress + 0.05f;
 
-			ank.transform.localPosition = new Vector3(-lw / 2 + lw * progress, 뉒.transform.localPosition.y, 뉒.transform.localPosition.z);
-			뉒.width = (int)(lw * progress);
+			loadingIcon.transform.localPosition = new Vector3(-lw / 2 + lw * progress, loadingBar.transform.localPosition.y, loadingBar.transform.localPosition.z);
+			loadingBar.width = (int)(lw * progress);
 		}
 	}
 }

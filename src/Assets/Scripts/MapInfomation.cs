@@ -7,7 +7,7 @@ public class MapInfomation : MonoBehaviour
 
 	private static MapInfomation instance;
 
-	public static MapInfomation 뉒()
+	public static MapInfomation getInstance()
 	{
 		return instance;
 	}
@@ -18,7 +18,7 @@ public class MapInfomation : MonoBehaviour
 	}
 
 	// Number, from 1, of the loaded road when its best run was driven with that car, else 0
-	public int 눂(string carName)
+	public int GetRoadIndex(string carName)
 	{
 		string road = Application.loadedLevelName;
 		int index = null != roads ? roads.IndexOf(road) : -1;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class MapView : MonoBehaviour
 {
-	public UIWidget ann;
+	public UIWidget blimp;
 	float mapWidth;
 	float mapHeight;
 	UIWidget widget;
@@ -42,7 +42,7 @@ public class MapView : MonoBehaviour
 
 			if(recordPlayer == null)
 				continue;
-			if(MapInfomation.뉒().눂(Registry.carName) != Registry.roadIndex)
+			if(MapInfomation.getInstance().GetRoadIndex(Registry.carName) != Registry.roadIndex)
 				continue;
 
 			GameObject mapBlimp = MakeBlimp();
@@ -86,13 +86,13 @@ public class MapView : MonoBehaviour
 	GameObject MakeBlimp()
 	{
 		// make blimp
-		GameObject inst = Instantiate(ann.gameObject) as GameObject;
-		inst.transform.parent = ann.transform.parent;
-		inst.transform.localScale = ann.transform.localScale;
+		GameObject inst = Instantiate(blimp.gameObject) as GameObject;
+		inst.transform.parent = blimp.transform.parent;
+		inst.transform.localScale = blimp.transform.localScale;
 
 		UIWidget blimpWidget = inst.GetComponent<UIWidget>();
 		blimpWidget.color = Color.red;
-		blimpWidget.depth = ann.depth - 1;
+		blimpWidget.depth = blimp.depth - 1;
 
 		return inst;
 	}

@@ -1,51 +1,51 @@
 using UnityEngine;
 public class PositionFixer : MonoBehaviour {
-	public Transform aom;
+	public Transform target;
 
-	public bool 눂;
-	public bool 뉳;
-	public bool 눳;
-	public bool 뉧;
+	public bool inLateUpdate;
+	public bool fixX;
+	public bool fixY;
+	public bool fixZ;
 
-	public bool aon = true;
+	public bool useLocalPosition = true;
 
 	void Update () {
-		if (! 눂){
+		if (! inLateUpdate){
 			this.Apply ();
 		}
 		
 	}
 	void LateUpdate () {
-		if (눂){
+		if (inLateUpdate){
 			this.Apply();
 		}
 		
 	}
 	void Apply(){
 		Vector3 v = transform.position;
-		if (aon){
+		if (useLocalPosition){
 			v = transform.localPosition;
 		}
 		float x = v.x;
 		float y = v.y;
 		float z = v.z;
 
-		Vector3 w = aom.position;
+		Vector3 w = target.position;
 
-		if (aon){
-			w = aom.localPosition;
+		if (useLocalPosition){
+			w = target.localPosition;
 		}
-		if (뉳) {
+		if (fixX) {
 			x = w.x;
 		}
-		if (눳) {
+		if (fixY) {
 			y = w.y;
 		}
-		if (뉧) {
+		if (fixZ) {
 			z = w.z;
 		}
 
-		if (aon){
+		if (useLocalPosition){
 			transform.localPosition = new Vector3(x,y,z);
 		}else{
 			transform.position = new Vector3(x,y,z);

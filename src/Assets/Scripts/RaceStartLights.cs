@@ -4,22 +4,22 @@ using System.Collections.Generic;
 
 public class RaceStartLights : MonoBehaviour
 {
-	public GameObject aoo;
-	public GameObject 눂;
+	public GameObject redLight;
+	public GameObject greenLight;
 
 	// Use this for initialization
 	void Start()
 	{
 		if(GameManager.GetGameMode() != GameManager.EnGameModeType.MainMenu)
 		{
-			aoo.SetActive(true);
-			눂.SetActive(false);
+			redLight.SetActive(true);
+			greenLight.SetActive(false);
 			StartCoroutine(WaitForStart());
 		}
 		else
 		{
-			aoo.SetActive(false);
-			눂.SetActive(false);
+			redLight.SetActive(false);
+			greenLight.SetActive(false);
 		}
 	}
 
@@ -30,12 +30,12 @@ public class RaceStartLights : MonoBehaviour
 			if(GameManager.getInstance().GetCurrentState() != GameManager.EState.waitingStart)
 			{
 				// go emit
-				aoo.SetActive(false);
-				눂.SetActive(true);
+				redLight.SetActive(false);
+				greenLight.SetActive(true);
 
 				yield return new WaitForSeconds(3f);
-				aoo.SetActive(false);
-				눂.SetActive(false);
+				redLight.SetActive(false);
+				greenLight.SetActive(false);
 				yield break;
 			}
 			yield return null;
