@@ -1,4 +1,4 @@
-// Jobs 2-7: the garage menu driven by touches on GuiInGarage's widgets: cars, buying, upgrades, settings, modes, challenges, plate, services, video.
+// The garage menu driven by touches on GuiInGarage's widgets: cars, buying, upgrades, settings, modes, challenges, plate, services, video.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 1: the intro starts the networking and loads t1 behind its progress bar; it signs in only after the first launch.
+// The intro starts the networking and loads t1 behind its progress bar; it signs in only after the first launch.
 using UnityEngine;
 using Xunit;
 

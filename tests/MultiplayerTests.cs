@@ -1,4 +1,4 @@
-// Job 11: multiplayer through the garage's menus and the loop-back room; the messages through MessageSerializer.
+// Multiplayer through the garage's menus and the loop-back room; the messages through MessageSerializer.
 using System;
 using System.Collections.Generic;
 using System.Linq;

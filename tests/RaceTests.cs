@@ -1,4 +1,4 @@
-// Jobs 8-10: the race from the garage (start, controls, laps, idle respawn, AI opponents, finish, challenge reward), its HUD and the ghost.
+// The race from the garage (start, controls, laps, idle respawn, AI opponents, finish, challenge reward), its HUD and the ghost.
 using System;
 using System.Collections.Generic;
 using System.IO;

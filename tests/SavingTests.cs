@@ -1,4 +1,4 @@
-// Job 12: Registry saves every setting through SecurityPrefs into the PlayerPrefs file, and a new start reads it back.
+// Registry saves every setting through SecurityPrefs into the PlayerPrefs file, and a new start reads it back.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
