@@ -235,116 +235,82 @@ public static class Registry
 	
 	private static void Load_1()
 	{
-		string str1 = PlayerPrefs.GetString(DATA_VERSION);
-		int dataVersion = SecurityPrefs.GetInt(str1, 14);
+		int dataVersion = SecurityPrefs.GetInt(PlayerPrefs.GetString(DATA_VERSION), 14);
 		
-		string str2 = PlayerPrefs.GetString(MUSIC_VOLUME);
-		musicVolume = SecurityPrefs.GetFloat(str2, DEFAULT_MUSIC_VOLUME);
+		musicVolume = SecurityPrefs.GetFloat(PlayerPrefs.GetString(MUSIC_VOLUME), DEFAULT_MUSIC_VOLUME);
 		
-		string str3 = PlayerPrefs.GetString(SFX_VOLUME);
-		sfxVolume = SecurityPrefs.GetFloat(str3, DEFAULT_SFX_VOLUME);
+		sfxVolume = SecurityPrefs.GetFloat(PlayerPrefs.GetString(SFX_VOLUME), DEFAULT_SFX_VOLUME);
 
-		string str4 = PlayerPrefs.GetString(OWNED_CARS);
-		ownedCars = SecurityPrefs.GetList(str4);
+		ownedCars = SecurityPrefs.GetList(PlayerPrefs.GetString(OWNED_CARS));
 
-		string str5 = PlayerPrefs.GetString(OWNED_SKINS);
-		ownedSkins = SecurityPrefs.GetList(str5);
+		ownedSkins = SecurityPrefs.GetList(PlayerPrefs.GetString(OWNED_SKINS));
 		
-		string str6 = PlayerPrefs.GetString(LAST_CAR_NAME);
-		carName = SecurityPrefs.GetString(str6, DEFAULT_CAR_NAME);
+		carName = SecurityPrefs.GetString(PlayerPrefs.GetString(LAST_CAR_NAME), DEFAULT_CAR_NAME);
 		
-		string str7 = PlayerPrefs.GetString(LAST_PLAYER_NAME);
-		playerName = SecurityPrefs.GetString(str7, DEFAULT_PLAYER_NAME);
+		playerName = SecurityPrefs.GetString(PlayerPrefs.GetString(LAST_PLAYER_NAME), DEFAULT_PLAYER_NAME);
 		
-		string str8 = PlayerPrefs.GetString(MONEY);
-		money = SecurityPrefs.GetInt(str8, DEFAULT_MONEY);
+		money = SecurityPrefs.GetInt(PlayerPrefs.GetString(MONEY), DEFAULT_MONEY);
 		
-		string str9 = PlayerPrefs.GetString(GAME_MODE);
-		gameModeType = (GameManager.GameModeType) SecurityPrefs.GetInt(str9, 1);
+		gameModeType = (GameManager.GameModeType) SecurityPrefs.GetInt(PlayerPrefs.GetString(GAME_MODE), (int)DEFAULT_GAME_MODE);
 		
-		string str10 = PlayerPrefs.GetString(LAST_CAR_SELECTED);
-		lastCarSelected = (LastSelected) SecurityPrefs.GetInt(str10, 0);
+		lastCarSelected = (LastSelected) SecurityPrefs.GetInt(PlayerPrefs.GetString(LAST_CAR_SELECTED), (int)DEFAULT_LAST_SELECTED);
 		
-		string str11 = PlayerPrefs.GetString(CHAPTER);
-		chapterIndex = SecurityPrefs.GetInt(str11, 0);
+		chapterIndex = SecurityPrefs.GetInt(PlayerPrefs.GetString(CHAPTER), 0);
 		
-		string str12 = PlayerPrefs.GetString(ROAD_INDEX);
-		roadIndex = SecurityPrefs.GetInt(str12, 0);
+		roadIndex = SecurityPrefs.GetInt(PlayerPrefs.GetString(ROAD_INDEX), 0);
 		
-		string str13 = PlayerPrefs.GetString(SKIN_INDEX);
-		skinIndex = SecurityPrefs.GetInt(str13, DEFAULT_SKIN_INDEX);
+		skinIndex = SecurityPrefs.GetInt(PlayerPrefs.GetString(SKIN_INDEX), DEFAULT_SKIN_INDEX);
 
-		string str14 = PlayerPrefs.GetString(FIRST_LAUNCH);
-		int launch = SecurityPrefs.GetInt(str14, 1);
+		int launch = SecurityPrefs.GetInt(PlayerPrefs.GetString(FIRST_LAUNCH), 1);
 		firstLaunch = launch == 1;
 
-		string str15 = PlayerPrefs.GetString(VIBRATION);
-		int vibrate = SecurityPrefs.GetInt(str15, 0);
+		int vibrate = SecurityPrefs.GetInt(PlayerPrefs.GetString(VIBRATION), 0);
 		vibration = vibrate == 1;
 
-		string str16 = PlayerPrefs.GetString(CONTROL_TYPE);
-		controlType = (EnControlType) SecurityPrefs.GetInt(str16, (int)DEFAULT_CONTROL_TYPE);
+		controlType = (EnControlType) SecurityPrefs.GetInt(PlayerPrefs.GetString(CONTROL_TYPE), (int)DEFAULT_CONTROL_TYPE);
 
-		string str17 = PlayerPrefs.GetString(REQUIRE_RATING);
-		int rating = SecurityPrefs.GetInt(str17, 0);
+		int rating = SecurityPrefs.GetInt(PlayerPrefs.GetString(REQUIRE_RATING), 0);
 		requireRating = rating == 1;
 	}
 	
 	private static void Save_1()
 	{
-		string content = SecurityPrefs.GetString(14);
-		PlayerPrefs.SetString(DATA_VERSION, content);
+		PlayerPrefs.SetString(DATA_VERSION, SecurityPrefs.GetString(14));
 
 		#region volumes
 		
-		string content_1 = SecurityPrefs.GetString(musicVolume);
-		PlayerPrefs.SetString(MUSIC_VOLUME, content_1);
+		PlayerPrefs.SetString(MUSIC_VOLUME, SecurityPrefs.GetString(musicVolume));
 		
-		string content_2 = SecurityPrefs.GetString(sfxVolume);
-		PlayerPrefs.SetString(SFX_VOLUME, content_2);
+		PlayerPrefs.SetString(SFX_VOLUME, SecurityPrefs.GetString(sfxVolume));
 		
 		#endregion
 		
-		string content_3 = SecurityPrefs.GetString(ownedCars);
-		PlayerPrefs.SetString(OWNED_CARS, content_3);
+		PlayerPrefs.SetString(OWNED_CARS, SecurityPrefs.GetString(ownedCars));
 		
-		string content_4 = SecurityPrefs.GetString(ownedSkins);
-		PlayerPrefs.SetString(OWNED_SKINS, content_4);
+		PlayerPrefs.SetString(OWNED_SKINS, SecurityPrefs.GetString(ownedSkins));
 		
-		string content_5 = SecurityPrefs.GetString(carName);
-		PlayerPrefs.SetString(LAST_CAR_NAME, content_5);
+		PlayerPrefs.SetString(LAST_CAR_NAME, SecurityPrefs.GetString(carName));
 
-		string content_6 = SecurityPrefs.GetString(playerName);
-		PlayerPrefs.SetString(LAST_PLAYER_NAME, content_6);
+		PlayerPrefs.SetString(LAST_PLAYER_NAME, SecurityPrefs.GetString(playerName));
 		
-		string content_7 = SecurityPrefs.GetString(money);
-		PlayerPrefs.SetString(MONEY, content_7);
+		PlayerPrefs.SetString(MONEY, SecurityPrefs.GetString(money));
 		
-		string content_8 = SecurityPrefs.GetString((int)gameModeType);
-		PlayerPrefs.SetString(GAME_MODE, content_8);
+		PlayerPrefs.SetString(GAME_MODE, SecurityPrefs.GetString((int)gameModeType));
 		
-		string content_9 = SecurityPrefs.GetString((int)lastCarSelected);
-		PlayerPrefs.SetString(LAST_CAR_SELECTED, content_9);
+		PlayerPrefs.SetString(LAST_CAR_SELECTED, SecurityPrefs.GetString((int)lastCarSelected));
 		
-		string content_10 = SecurityPrefs.GetString(chapterIndex);
-		PlayerPrefs.SetString(CHAPTER, content_10);
+		PlayerPrefs.SetString(CHAPTER, SecurityPrefs.GetString(chapterIndex));
 		
-		string content_11 = SecurityPrefs.GetString(roadIndex);
-		PlayerPrefs.SetString(ROAD_INDEX, content_11);
+		PlayerPrefs.SetString(ROAD_INDEX, SecurityPrefs.GetString(roadIndex));
 		
-		string content_12 = SecurityPrefs.GetString(skinIndex);
-		PlayerPrefs.SetString(SKIN_INDEX, content_12);
+		PlayerPrefs.SetString(SKIN_INDEX, SecurityPrefs.GetString(skinIndex));
 		
-		string content_13 = SecurityPrefs.GetString(0);
-		PlayerPrefs.SetString(FIRST_LAUNCH, content_13);
+		PlayerPrefs.SetString(FIRST_LAUNCH, SecurityPrefs.GetString(0));
 		
-		string content_14 = SecurityPrefs.GetString(vibration ? 1: 0);
-		PlayerPrefs.SetString(VIBRATION, content_14);
+		PlayerPrefs.SetString(VIBRATION, SecurityPrefs.GetString(vibration ? 1: 0));
 
-		string content_15 = SecurityPrefs.GetString((int)controlType);
-		PlayerPrefs.SetString(CONTROL_TYPE, content_15);
+		PlayerPrefs.SetString(CONTROL_TYPE, SecurityPrefs.GetString((int)controlType));
 
-		string content_16 = SecurityPrefs.GetString(requireRating ? 1: 0);
-		PlayerPrefs.SetString(REQUIRE_RATING, content_16);
+		PlayerPrefs.SetString(REQUIRE_RATING, SecurityPrefs.GetString(requireRating ? 1: 0));
 	}
 }
