@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Security.Cryptography;
 
 public class Hands : MonoBehaviour
 {
