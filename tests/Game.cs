@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -37,7 +38,10 @@ public static class Game
 		PlayerPrefs.Save();
 		Engine.Reset();
 		typeof(PlayerPrefs).GetField("data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(Registry).TypeInitializer.Invoke(null, null);
+		DynamicMethod start = new DynamicMethod("RegistryStart", null, null, typeof(Registry), true);	// Reflection runs a static constructor only once
+		start.GetILGenerator().Emit(OpCodes.Call, typeof(Registry).TypeInitializer);
+		start.GetILGenerator().Emit(OpCodes.Ret);
+		start.Invoke(null, null);
 		Load("t1");
 	}
 
