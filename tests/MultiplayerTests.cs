@@ -62,6 +62,8 @@ public class MultiplayerTests
 			Host.Wait(1f);
 		Assert.True(sent > 20f);
 		Assert.Equal(sent, NetworkUtils.GetOpponentTime());
+		Host.Wait(3f);	// The car's status is shown every 3 s
+		Assert.Equal(sent.ToString("F2"), net.GetComponent<RemoteCar>().playerScore.text);
 		Assert.True(NetworkUtils.IsOpponentGameOver());
 		Assert.Equal("G6", NetworkUtils.GetGameOverKey());
 	}

@@ -91,7 +91,7 @@ public class RemoteCar : MonoBehaviour
 
 			if (playerScore != null)
 			{
-				playerScore.text = NetworkUtils.GetPlayerName();
+				playerScore.text = NetworkUtils.GetOpponentTime().ToString("F2");
 			}
 			
 			yield return new WaitForSeconds(3.0f);
