@@ -1266,6 +1266,7 @@ public class GuiInGarage : MonoBehaviour
 
 		if (m_goSetting.activeSelf)
 		{
+			Registry.Save();
 			m_goSetting.SetActive(false);
 			return;
 		}

@@ -129,6 +129,11 @@ public class GarageTests
 		Assert.Equal(0f, AudioListener.volume);
 		Game.Tap("m_spriteControl", "m_spriteSound");
 		Assert.Equal(new[] { "Touch", "On" }, new[] { Game.Label("m_labelControl"), Game.Label("m_labelSound") });
+		Host.Execute("key escape");	// Closed with the back key, saved too
+		Assert.False(Shown("m_goSetting"));
+		Game.Restart();
+		Game.Tap("m_spriteSetting");
+		Assert.Equal(new[] { "Touch", "On" }, new[] { Game.Label("m_labelControl"), Game.Label("m_labelSound") });
 	}
 
 	[Fact]
