@@ -96,22 +96,26 @@ public class CarRecorder : MonoBehaviour
             }
             writer.Flush();
             byte[] data = memStream.ToArray();
-            Save(filename, data);
+            if (!Save(filename, data))
+            {
+                return;
+            }
 
             PlayerPrefs.SetString("bestcar_" + roadName, car.name);
             PlayerPrefs.SetFloat("bestdistance_" + roadName, car.GetDistance());
         }
     }
 
-    private static void Save(string filename, byte[] data)
+    private static bool Save(string filename, byte[] data)   // False when the file could not be written
     {
         try
         {
             File.WriteAllBytes(Application.persistentDataPath + "/" + filename, data);
+            return true;
         }
         catch
         {
-
+            return false;
         }
     }
 }
