@@ -47,6 +47,9 @@ public class SavingTests
 		Assert.True(Registry.vibration);
 		Assert.False(Registry.firstLaunch);
 		Assert.Equal("Mustang", GarageManager.Instance().GetCarInGarage().name);
+		Registry.ResetAll();
+		Assert.False(Registry.vibration);
+		Assert.Equal(Registry.LastSelected.FROM_BUTTOM, Registry.lastCarSelected);
 	}
 
 	[Fact]

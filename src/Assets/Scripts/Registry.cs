@@ -207,10 +207,12 @@ public static class Registry
 		musicVolume = DEFAULT_MUSIC_VOLUME;
 		sfxVolume = DEFAULT_SFX_VOLUME;
 		firstLaunch = DEFAULT_FIRST_LAUNCH;
+		vibration = DEFAULT_VIBRATION;
 		money = DEFAULT_MONEY;
 		carName = DEFAULT_CAR_NAME;
 		playerName = DEFAULT_PLAYER_NAME;
 		gameModeType = DEFAULT_GAME_MODE;
+		lastCarSelected = DEFAULT_LAST_SELECTED;
 		chapterIndex = 0;
 		roadIndex = 0;
 		skinIndex = DEFAULT_SKIN_INDEX;
