@@ -59,6 +59,14 @@ public class CarAI : MonoBehaviour
         lastGameState = GameManager.getInstance().GetCurrentState();
     }
 
+    void OnDestroy()
+    {
+        if (null != GameManager.getInstance())
+        {
+            GameManager.getInstance().gameEvent -= OnGameEvent;
+        }
+    }
+
     void OnGameEvent()
     {
         if (lastGameState == GameManager.EState.waitingStart && GameManager.getInstance().GetCurrentState() == GameManager.EState.InRace)
