@@ -57,6 +57,7 @@ public class RoarCar : MonoBehaviour
     private int lastEvenWaypoint = -1;
     private int respawnWaypoint = 0;
     private bool boosting = false;
+    private bool boostRunning = false;   // BoostRoutine holds the values it will restore
     private Rigidbody rgd;  // Rigidbody
     private UnityEngine.Vector3 lastPosition;
     private int lastGear = 0;
@@ -580,7 +581,7 @@ public class RoarCar : MonoBehaviour
 
         int c = GetWaypoint() - lastEvenWaypoint;
 
-        if (c > 0 || c < -10) // Moving on along the track, or passed the start
+        if ((c > 0 && c <= 10) || c < -10) // Moving on along the track, or passed the start
         {
             SetGoingForward(true);
         }
@@ -610,7 +611,10 @@ public class RoarCar : MonoBehaviour
         }
         
         boosting = true;
-        StartCoroutine(BoostRoutine());
+        if (!boostRunning)
+        {
+            StartCoroutine(BoostRoutine());
+        }
         return true;
     }
 
@@ -621,6 +625,7 @@ public class RoarCar : MonoBehaviour
 
     private IEnumerator BoostRoutine()
     {
+        boostRunning = true;
         float maxSpeedForward = vehicleController.maxSpeedForward;
         float forceCurveShape = vehicleController.forceCurveShape;
         float aeroDownforce = vehicleController.aeroDownforce;
@@ -639,6 +644,7 @@ public class RoarCar : MonoBehaviour
         vehicleController.forceCurveShape = forceCurveShape;
         vehicleController.aeroDownforce = aeroDownforce;
         vehicleController.tireFriction = tireFriction;
+        boostRunning = false;
     }
 
     public void OnReset() // Reset the car for the beginning of the race

@@ -194,6 +194,14 @@ public class RaceTests
 		Assert.True(Gm.GetCurrentState() == S.InRace && Me.GetLap() < 2);
 		Assert.True(first.IsStopped() && first.GetBrakeInput() == 1f && first.GetThrottleInput() == 0f);
 		Assert.True(first.GetSpeed() < speed - 8f);
+
+		float mine = Evp(Me).maxSpeedForward;
+		Me.StartBoost();
+		Me.StopBoost();
+		Me.StartBoost();	// Again before the stopped boost has ended
+		Me.StopBoost();
+		Engine.Step();
+		Assert.Equal(mine, Evp(Me).maxSpeedForward);
 	}
 
 	[Fact]
@@ -211,6 +219,12 @@ public class RaceTests
 		Assert.Equal(1, Me.GetLap());
 		Pass(Me, road.secondCheckpoint, road.finishLine);
 		Assert.Equal(1, Me.GetLap());
+		foreach (int w in new[] { 0, Road.Count - 2 })	// Backwards over the start
+		{
+			Me.transform.position = OnRoad(Road[w]);
+			Engine.Step();
+		}
+		Assert.False(Me.IsGoingForward());
 	}
 
 	[Fact]
@@ -334,5 +348,11 @@ public class RaceTests
 		Assert.Equal(new[] { 1, 1 }, new[] { Me.GetLap(), ai.GetLap() });
 		Assert.True(Me.GetRaceTime() < ai.GetRaceTime());
 		Assert.Equal(new object[] { S.waitingForPlayers, 1250, 1 }, new object[] { Gm.GetCurrentState(), Registry.money, Registry.chapterIndex });
+
+		string ghost = Path.Combine(Game.DataPath, "best_t1");
+		Directory.CreateDirectory(ghost);	// The ghost's file can't be written
+		Host.Wait(1.5f);
+		Directory.Delete(ghost);
+		Assert.Equal(0f, PlayerPrefs.GetFloat("bestdistance_t1", 0f));
 	}
 }
