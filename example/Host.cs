@@ -42,7 +42,7 @@ public static class Host
 				Type(arg);
 				break;
 			case "hold":
-				string[] hold = arg.Split(' ');
+				string[] hold = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 				Hold(hold[0], hold.Length > 1 ? Seconds(hold[1]) : 1f);
 				break;
 			case "auto":

@@ -82,7 +82,7 @@ public class RaceTests
 		Host.Hold("brake", 2f);
 		Assert.Equal(0f, Me.GetSpeed());
 		Vector3 stop = Me.transform.position;
-		Host.Hold("reverse", 2f);
+		Host.Execute("hold reverse  2");
 		Assert.True(Me.GetForwardSpeed() < -5f);
 		Assert.True(Vector3.Dot(Me.transform.position - stop, Me.transform.forward) < -5f);
 	}
